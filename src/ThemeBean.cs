@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ThemeBean
+{
+	public string pkgname;
+	public string downurl;
+}
