@@ -1,0 +1,10 @@
+public enum GameState
+{
+    Init,
+    Normal,
+    Touching,
+    Fading,
+    Falling,
+    Shuffling,
+    GameOver,
+}

@@ -1,0 +1,4 @@
+public interface Interpolator
+{
+    float Interpolate(float t);
+}

@@ -1,0 +1,7 @@
+public enum MaskType
+{
+    Top,
+    Left,
+    Right,
+    Bottom,
+}

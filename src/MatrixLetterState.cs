@@ -1,0 +1,10 @@
+public enum MatrixLetterState
+{
+    Normal,
+    Touching,
+    Fading,
+    WrongWord,
+    WrongWordHint,
+    Falling,
+    Landed,
+}

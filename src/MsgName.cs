@@ -1,0 +1,4 @@
+public class MsgName
+{
+    public const int DIALOG_EXTRA_WORDS = 20005;
+}

@@ -1,0 +1,1 @@
+public delegate void OnRedeem(string type, int value);
