@@ -14,7 +14,6 @@ public class MotivateWordUtil
         {
             return;
         }
-        GameMain.PlaySound("motivate_word_" + type);
         if (wordBg != null)
         {
             wordBg.SetActive(true);

@@ -5,10 +5,11 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test gets a fresh engine and an empty save folder.
+// Each test gets a fresh engine and an empty save folder; StartGame starts the game as the player does.
 public abstract class GameTest : IDisposable
 {
     protected readonly string mDataPath;
+    protected GameMain mGameMain;
 
     protected GameTest()
     {
@@ -17,6 +18,44 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", mDataPath);
         PlayerPrefs.Reload();
         Debug.output = null;
+    }
+
+    // A new start of the app: what a new process would have.
+    protected void StartGame()
+    {
+        HomeMain.mHasShowLoginRewardDialog = false;
+        SupportMain.sAddCoin = 0;
+        AndroidHost.GameHost.Install();
+        mGameMain = MainScene.Build();
+        PlayerLoop.Run(1f);
+    }
+
+    protected void Restart()
+    {
+        PlayerLoop.Reset();
+        PlayerPrefs.Reload();
+        StartGame();
+    }
+
+    protected void Do(params string[] commands)
+    {
+        foreach (string command in commands)
+        {
+            string error = Player.Execute(command);
+            Assert.True(error == null, command + ": " + error + "\n" + Player.Screen());
+        }
+    }
+
+    protected static string Text(string name)
+    {
+        GameObject go = Player.FindOnScreen(name, typeof(UnityEngine.UI.Text));
+        Assert.True(go != null, "no text " + name + " on the screen\n" + Player.Screen());
+        return go.GetComponent<UnityEngine.UI.Text>().text;
+    }
+
+    protected string Top()
+    {
+        return mGameMain.GetCurrentLayer().name;
     }
 
     public virtual void Dispose()

@@ -79,6 +79,7 @@ namespace UnityEngine
         public string tag { get { return mGameObject.tag; } set { mGameObject.tag = value; } }
         public T GetComponent<T>() where T : class { return mGameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
+        public T[] GetComponents<T>() where T : class { return mGameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() where T : class { return mGameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() where T : class { return mGameObject.GetComponentsInChildren<T>(); }
         public void SendMessage(string methodName) { mGameObject.SendMessage(methodName); }

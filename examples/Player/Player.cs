@@ -1,0 +1,218 @@
+// The host's part: starts the game the way the phone would (the Android host stand-in, the Main
+// scene, frames), turns typed commands into clicks, drags, text and the back key, and prints the
+// screen: the texts and buttons of the layers on show, bottom to top.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Player
+{
+    const float FRAME = 1f / 30f;
+    const float SETTLE = 0.2f;
+
+    public const string HELP =
+        "commands: wait <seconds> | click <name> | drag <name|x,y> <name|x,y> ... | type <name> <text> | back | screen | quit\n" +
+        "          a name may end in :N for the N-th object of that name (from 1), e.g. drag e t:2 e";
+
+    public static int Main(string[] args)
+    {
+        AndroidHost.GameHost.Install();
+        MainScene.Build();
+        PlayerLoop.Run(1f, FRAME);
+        Console.WriteLine(Screen());
+
+        string line;
+        while (!Application.isQuitRequested && (line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            Console.WriteLine("> " + line);
+            string error = Execute(line);
+            if (error != null) Console.WriteLine(error);
+            if (line == "quit") break;
+            Console.WriteLine(Application.isQuitRequested ? "(the game quit)" : Screen());
+        }
+        return 0;
+    }
+
+    // Runs one command; returns an error to show, or null.
+    public static string Execute(string line)
+    {
+        string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        switch (words[0])
+        {
+            case "wait":
+                float seconds;
+                if (words.Length < 2 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) return "wait <seconds>";
+                PlayerLoop.Run(seconds, FRAME);
+                return null;
+            case "click":
+                if (words.Length < 2) return "click <name>";
+                return Click(words[1]);
+            case "drag":
+                if (words.Length < 3) return "drag <from> <to> ...";
+                return Drag(words);
+            case "type":
+                if (words.Length < 2) return "type <name> <text>";
+                GameObject field = FindOnScreen(words[1], typeof(InputField));
+                if (field == null) return "no input field " + words[1] + " on the screen";
+                field.GetComponent<InputField>().text = line.Substring(line.IndexOf(words[1]) + words[1].Length).Trim();
+                return null;
+            case "back":
+                Input.PressKey(KeyCode.Escape);
+                PlayerLoop.Run(SETTLE, FRAME);
+                return null;
+            case "screen":
+            case "quit":
+                return null;
+            default:
+                return HELP;
+        }
+    }
+
+    public static string Click(string name)
+    {
+        GameObject go = FindOnScreen(name, typeof(Button));
+        if (go == null) return "no button " + name + " on the screen";
+        go.GetComponent<Button>().Click();
+        PlayerLoop.Run(SETTLE, FRAME);
+        return null;
+    }
+
+    public static string Drag(string[] words)
+    {
+        List<Vector2> points = new List<Vector2>();
+        GameObject first = null;
+        for (int i = 1; i < words.Length; i++)
+        {
+            string[] xy = words[i].Split(',');
+            float x, y;
+            if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+                && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+            {
+                points.Add(new Vector2(x, y));
+                continue;
+            }
+            GameObject go = FindOnScreen(words[i], null);
+            if (go == null) return "no " + words[i] + " on the screen";
+            if (first == null) first = go;
+            points.Add(Center(go));
+        }
+        MonoBehaviour handler = first != null ? DragHandlerOf(first) : DragHandlerAt(points[0]);
+        if (handler == null) return "nothing to drag there";
+
+        PointerEventData data = new PointerEventData(null);
+        data.pressPosition = data.position = points[0];
+        ((IBeginDragHandler)handler).OnBeginDrag(data);
+        for (int i = 1; i < points.Count; i++)
+        {
+            for (int k = 1; k <= 8; k++)
+            {
+                Vector2 p = Vector2.Lerp(points[i - 1], points[i], k / 8f);
+                data.delta = p - data.position;
+                data.position = p;
+                ((IDragHandler)handler).OnDrag(data);
+                PlayerLoop.Step(FRAME);
+            }
+        }
+        ((IEndDragHandler)handler).OnEndDrag(data);
+        PlayerLoop.Run(SETTLE, FRAME);
+        return null;
+    }
+
+    static Vector2 Center(GameObject go)
+    {
+        RectTransform rt = go.transform as RectTransform;
+        return rt != null ? (Vector2)rt.TransformPoint(rt.rect.center) : (Vector2)go.transform.position;
+    }
+
+    static MonoBehaviour DragHandlerOf(GameObject go)
+    {
+        for (Transform t = go.transform; t != null; t = t.parent)
+            foreach (MonoBehaviour mb in t.GetComponents<MonoBehaviour>())
+                if (mb is IBeginDragHandler && mb.isActiveAndEnabled) return mb;
+        return null;
+    }
+
+    static MonoBehaviour DragHandlerAt(Vector2 point)
+    {
+        foreach (GameObject layer in Layers(true))
+            foreach (MonoBehaviour mb in layer.GetComponentsInChildren<MonoBehaviour>())
+            {
+                RectTransform rt = mb.transform as RectTransform;
+                if (mb is IBeginDragHandler && mb.isActiveAndEnabled && rt != null)
+                {
+                    Vector3 local = rt.InverseTransformPoint(point);
+                    if (rt.rect.Contains(local)) return mb;
+                }
+            }
+        return null;
+    }
+
+    // The layers on show, top first (or bottom first).
+    static List<GameObject> Layers(bool topFirst)
+    {
+        List<GameObject> list = new List<GameObject>();
+        GameObject layers = GameObject.Find("/Canvas/Layers");
+        if (layers == null) return list;
+        foreach (Transform t in layers.transform)
+            if (t.gameObject.activeSelf) list.Add(t.gameObject);
+        if (topFirst) list.Reverse();
+        return list;
+    }
+
+    // An active object of that name (name:N for the N-th) in the topmost layer that has one, else anywhere active.
+    public static GameObject FindOnScreen(string name, Type component)
+    {
+        int nth = 1;
+        int colon = name.LastIndexOf(':');
+        if (colon > 0 && int.TryParse(name.Substring(colon + 1), out nth)) name = name.Substring(0, colon);
+        else nth = 1;
+        foreach (GameObject layer in Layers(true))
+        {
+            List<GameObject> found = new List<GameObject>();
+            Collect(layer.transform, name, component, found);
+            if (found.Count >= nth) return found[nth - 1];
+        }
+        GameObject go = GameObject.Find(name);
+        return go != null && (component == null || go.GetComponent(component) != null) ? go : null;
+    }
+
+    static void Collect(Transform t, string name, Type component, List<GameObject> found)
+    {
+        if (!t.gameObject.activeSelf) return;
+        if (t.name == name && (component == null || t.GetComponent(component) != null)) found.Add(t.gameObject);
+        foreach (Transform child in t) Collect(child, name, component, found);
+    }
+
+    public static string Screen()
+    {
+        StringBuilder sb = new StringBuilder();
+        sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "--- screen at {0:F1}s ---", Time.time));
+        foreach (GameObject layer in Layers(false))
+        {
+            sb.AppendLine("[" + layer.name + "]");
+            List<string> buttons = new List<string>();
+            Describe(layer.transform, sb, buttons);
+            if (buttons.Count > 0) sb.AppendLine("  buttons: " + string.Join(" ", buttons));
+        }
+        return sb.ToString().TrimEnd();
+    }
+
+    static void Describe(Transform t, StringBuilder sb, List<string> buttons)
+    {
+        if (!t.gameObject.activeSelf) return;
+        Text text = t.GetComponent<Text>();
+        if (text != null && text.text.Length > 0) sb.AppendLine("  " + t.name + ": " + text.text.Replace("\n", " / "));
+        InputField input = t.GetComponent<InputField>();
+        if (input != null) sb.AppendLine("  " + t.name + ": \"" + input.text + "\"");
+        Button button = t.GetComponent<Button>();
+        if (button != null && button.isActiveAndEnabled && button.onClick != null) buttons.Add(t.name);
+        foreach (Transform child in t) Describe(child, sb, buttons);
+    }
+}

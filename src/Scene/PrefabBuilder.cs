@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The prefabs that ResourceManager.LoadPrefab and the prefab fields hand out.
+/// </summary>
+public static class PrefabBuilder
+{
+    public static GameObject BuildAwingCoin()
+    {
+        GameObject coin = UIBuilder.Prefab("AwingCoin");
+        (coin.transform as RectTransform).sizeDelta = new Vector2(60f, 60f);
+        coin.AddComponent<Image>();
+        coin.AddComponent<AwingCoinController>();
+        return coin;
+    }
+
+    public static void BuildDialogs(GameObject awingCoin)
+    {
+        GameObject quit = UIBuilder.GeneralDialogPrefab("QuitGameDialog", "Are you sure you want to quit?", "btn_negative", "btn_positive");
+        UIBuilder.Node(quit, "golden_finger_click_rect", 0f, 200f, 600f, 200f);
+        GameObject about = UIBuilder.GeneralDialogPrefab("AboutUsDialog", "Word game", "rate", "privacy", "btn_close");
+        UIBuilder.Label(about, "version", string.Empty, 0f, 100f);
+        UIBuilder.GeneralDialogPrefab("ComingSoonDialog", "More levels are coming soon!", "btn_positive", "btn_close");
+        UIBuilder.GeneralDialogPrefab("QuitDailyChallengeDialog", "Leave the challenge? Your score will be lost.", "btn_negative", "btn_positive");
+        UIBuilder.GeneralDialogPrefab("RequestDialog", "Please wait...");
+        UIBuilder.GeneralDialogPrefab("RedeemCoinDialog", "You got coins!", "btn_positive");
+
+        BuildSignInDialog(awingCoin);
+        BuildSupportDialog();
+    }
+
+    private static void BuildSignInDialog(GameObject awingCoin)
+    {
+        GameObject go = UIBuilder.Prefab("SignInDialog", "UIRes/SignIn/SignInDialog");
+        UIBuilder.Picture(go, "coin_icon", 180f, 850f, 80f, 80f);
+        Text coinText = UIBuilder.Label(go, "coin_text", "0", 300f, 850f);
+        List<GameObject> days = new List<GameObject>();
+        for (int i = 0; i < 7; i++)
+        {
+            GameObject day = UIBuilder.Node(go, "day_" + (i + 1), (i % 4 - 1.5f) * 240f, i < 4 ? 300f : 0f, 220f, 260f);
+            SceneUtil.SetTagData(day, i);
+            SignInDayItem item = day.AddComponent<SignInDayItem>();
+            item.m_Bg = day.AddComponent<Image>();
+            item.m_Complete = UIBuilder.Label(day, "complete", "DONE").gameObject;
+            days.Add(day);
+        }
+        UIBuilder.Button(go, "btn_ok", 0f, -400f);
+        UIBuilder.Button(go, "close", 420f, 700f);
+        SignInDialog prototype = go.AddComponent<SignInDialog>();
+        prototype.m_DestroyOnClose = true;
+        prototype.m_CoinText = coinText;
+        prototype.m_CoinIcon = SceneUtil.FindChild(go, "coin_icon");
+        prototype.m_AwingCoin = awingCoin;
+        prototype.m_Days = days.ToArray();
+        for (int i = 0; i < days.Count; i++)
+        {
+            UIBuilder.Label(days[i], "reward", i == 2 || i == 6 ? "CHEST" : "+" + prototype.REWARD_COIN_NUM[i]);
+        }
+    }
+
+    private static void BuildSupportDialog()
+    {
+        GameObject go = UIBuilder.Prefab("SupportDialog", "UIRes/Support/SupportDialog");
+        InputField input = UIBuilder.Node(go, "input_code", 0f, 200f, 600f, 120f).AddComponent<InputField>();
+        Text msg = UIBuilder.Label(go, "msg_text", string.Empty, 0f, 50f);
+        UIBuilder.Button(go, "ok", 0f, -200f);
+        UIBuilder.Button(go, "close", 420f, 500f);
+        SupportMain support = go.AddComponent<SupportMain>();
+        support.m_DestroyOnClose = true;
+        support.m_InputCode = input;
+        support.m_MsgText = msg;
+    }
+}
