@@ -1,8 +1,8 @@
-// Hidden, Hint and Visible index CrosswordPanel's letter counts; Invisible is a cell's state before it is laid out.
+// Hidden, Hint and Visible index CrosswordPanel's letter counts; Invisible is the name LetterCell gives the hidden state.
 public enum LetterState
 {
     Hidden = 0,
+    Invisible = Hidden,
     Hint = 1,
     Visible = 2,
-    Invisible = 3,
 }

@@ -98,7 +98,7 @@ public static class Player
                 points.Add(new Vector2(x, y));
                 continue;
             }
-            GameObject go = FindOnScreen(words[i], null);
+            GameObject go = FindDraggable(words[i]);
             if (go == null) return "no " + words[i] + " on the screen";
             if (first == null) first = go;
             points.Add(Center(go));
@@ -122,6 +122,23 @@ public static class Player
         }
         ((IEndDragHandler)handler).OnEndDrag(data);
         PlayerLoop.Run(SETTLE, FRAME);
+        return null;
+    }
+
+    // An object of that name (name:N for the N-th) that something on the screen can be dragged across.
+    static GameObject FindDraggable(string name)
+    {
+        int nth;
+        int colon = name.LastIndexOf(':');
+        if (colon > 0 && int.TryParse(name.Substring(colon + 1), out nth)) name = name.Substring(0, colon);
+        else nth = 1;
+        foreach (GameObject layer in Layers(true))
+        {
+            List<GameObject> found = new List<GameObject>();
+            Collect(layer.transform, name, null, found);
+            found.RemoveAll(go => DragHandlerOf(go) == null);
+            if (found.Count >= nth) return found[nth - 1];
+        }
         return null;
     }
 
@@ -204,9 +221,47 @@ public static class Player
         return sb.ToString().TrimEnd();
     }
 
+    // The crossword grid: found letters in capitals, hinted ones in small letters, '_' hidden, '$' hidden with a coin.
+    static void DescribePanel(Transform panel, StringBuilder sb)
+    {
+        Dictionary<int, LetterCell> cells = new Dictionary<int, LetterCell>();
+        int rows = 0, cols = 0;
+        foreach (LetterCell cell in panel.GetComponentsInChildren<LetterCell>())
+        {
+            cells[cell.row * 100 + cell.col] = cell;
+            rows = Math.Max(rows, cell.row + 1);
+            cols = Math.Max(cols, cell.col + 1);
+        }
+        for (int r = 0; r < rows; r++)
+        {
+            StringBuilder line = new StringBuilder("  | ");
+            for (int c = 0; c < cols; c++)
+            {
+                LetterCell cell;
+                char ch = ' ';
+                if (cells.TryGetValue(r * 100 + c, out cell))
+                {
+                    if (cell.letterState == LetterState.Visible) ch = char.ToUpper(cell.letter);
+                    else if (cell.letterState == LetterState.Hint) ch = cell.letter;
+                    else ch = cell.coin ? '$' : '_';
+                }
+                line.Append(ch).Append(' ');
+            }
+            sb.AppendLine(line.ToString().TrimEnd());
+        }
+    }
+
     static void Describe(Transform t, StringBuilder sb, List<string> buttons)
     {
         if (!t.gameObject.activeSelf) return;
+        if (t.GetComponent<CrosswordPanel>() != null) { DescribePanel(t, sb); return; }
+        if (t.GetComponent<Keyboard>() != null)
+        {
+            List<string> keys = new List<string>();
+            foreach (LetterKey key in t.GetComponentsInChildren<LetterKey>()) keys.Add(key.name);
+            sb.AppendLine("  keys: " + string.Join(" ", keys));
+            return;
+        }
         Text text = t.GetComponent<Text>();
         if (text != null && text.text.Length > 0) sb.AppendLine("  " + t.name + ": " + text.text.Replace("\n", " / "));
         InputField input = t.GetComponent<InputField>();

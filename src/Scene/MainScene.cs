@@ -31,6 +31,10 @@ public static class MainScene
         List<LayerMain> all = new List<LayerMain>();
         all.Add(HomeBuilder.Build(layers, awingCoin));
         all.Add(SettingsBuilder.Build(layers));
+        all.Add(CrosswordBuilder.Build(layers, awingCoin));
+        all.Add(CompleteBuilder.BuildComplete(layers, awingCoin));
+        all.Add(CompleteBuilder.BuildExtraWords(layers));
+        all.Add(CompleteBuilder.BuildMenu(layers));
         foreach (LayerMain layer in all)
         {
             layer.m_GameMain = gameMain;

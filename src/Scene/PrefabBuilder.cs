@@ -29,6 +29,55 @@ public static class PrefabBuilder
 
         BuildSignInDialog(awingCoin);
         BuildSupportDialog();
+        BuildGuides();
+    }
+
+    public static GameObject BuildAwingChest()
+    {
+        GameObject chest = UIBuilder.Prefab("AwingChest");
+        (chest.transform as RectTransform).sizeDelta = new Vector2(160f, 160f);
+        (chest.transform as RectTransform).anchoredPosition = new Vector2(-420f, 500f);
+        chest.AddComponent<Image>();
+        AwingChestController controller = chest.AddComponent<AwingChestController>();
+        controller.m_Animator = chest.AddComponent<Animator>();
+        controller.m_ParticleSystem = UIBuilder.Node(chest, "particles").AddComponent<ParticleSystem>();
+        return chest;
+    }
+
+    private static void BuildGuides()
+    {
+        GameObject newPlayer = UIBuilder.Prefab("GuideNewPlayer", "UIRes/PlayerGuide/GuideNewPlayer");
+        GameObject page1 = UIBuilder.Node(newPlayer, "page1");
+        UIBuilder.Label(page1, "text", "Swipe the letters to make the words of the puzzle.");
+        UIBuilder.Button(page1, "btn_next_1", 200f, -300f);
+        GameObject page2 = UIBuilder.Node(newPlayer, "page2");
+        UIBuilder.Label(page2, "text", "Words that are not in the puzzle are bonus words.");
+        UIBuilder.Button(page2, "prev_page_1", -200f, -300f);
+        UIBuilder.Button(page2, "btn_next_2", 200f, -300f);
+        GameObject page3 = UIBuilder.Node(newPlayer, "page3");
+        UIBuilder.Label(page3, "text", "Stuck? A hint shows a letter.");
+        UIBuilder.Button(page3, "prev_page_2", -200f, -300f);
+        UIBuilder.Button(page3, "btn_gotit", 200f, -300f);
+        page2.SetActive(false);
+        page3.SetActive(false);
+        UIBuilder.Button(newPlayer, "btn_close", 420f, 600f);
+        newPlayer.AddComponent<GuideNewPlayer>().m_DestroyOnClose = true;
+
+        string guides = "UIRes/PlayerGuide/";
+        UIBuilder.DialogPrefab<Dialog>("GuideProps", guides + "GuideProps", "Hint shows a letter, shuffle moves the letters.", "btn_positive");
+        UIBuilder.DialogPrefab<Dialog>("GuideSpecialWord", guides + "GuideSpecialWord", "Find the word with coins to win them.", "btn_positive");
+        UIBuilder.DialogPrefab<Dialog>("GuideExtraWords", guides + "GuideExtraWords", "Bonus words are kept here.", "btn_positive");
+        UIBuilder.DialogPrefab<Dialog>("GuideHavingFun", guides + "GuideHavingFun", "Having fun?", "btn_negative", "btn_positive", "btn_close");
+        UIBuilder.DialogPrefab<Dialog>("GuideRateUs", guides + "GuideRateUs", "Rate us 5 stars!", "btn_negative", "btn_positive", "btn_close");
+        GameObject feedback = UIBuilder.DialogPrefab<Dialog>("GuideFeedback", guides + "GuideFeedback", "Tell us what to do better.", "btn_negative", "btn_positive", "btn_close");
+        UIBuilder.Node(feedback, "feedback_text", 0f, 0f, 600f, 200f).AddComponent<InputField>();
+
+        UIBuilder.GeneralDialogPrefab("GuideDailyChallengeUnlock", "The daily challenge is open!", "btn_positive");
+        UIBuilder.GeneralDialogPrefab("GuideDailyChallenge1", "Open the menu to find the daily challenge.");
+        UIBuilder.GeneralDialogPrefab("GuideDailyChallenge2", "Tap the challenge.");
+        GameObject themeUnlock = UIBuilder.GeneralDialogPrefab("GuideThemeUnlock", "A new theme is unlocked!", "btn_positive", "btn_close");
+        themeUnlock.AddComponent<TagData>();
+        UIBuilder.Picture(themeUnlock, "theme", 0f, 0f, 400f, 600f);
     }
 
     private static void BuildSignInDialog(GameObject awingCoin)

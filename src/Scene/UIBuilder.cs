@@ -108,4 +108,35 @@ public static class UIBuilder
         dialog.m_DestroyOnClose = true;
         return go;
     }
+
+    /// <summary>
+    /// Blank placeholder sprites named prefix + index (the art is not here).
+    /// </summary>
+    public static Sprite[] BlankSprites(string prefix, int count)
+    {
+        Sprite[] sprites = new Sprite[count];
+        for (int i = 0; i < count; i++)
+        {
+            sprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), new Vector2(0.5f, 0.5f));
+            sprites[i].name = prefix + i;
+        }
+        return sprites;
+    }
+
+    public static SpriteGroup Sprites(GameObject parent, string name, int count)
+    {
+        SpriteGroup group = Node(parent, name).AddComponent<SpriteGroup>();
+        group.m_Sprites = BlankSprites(name + "_", count);
+        return group;
+    }
+
+    /// <summary>
+    /// An inactive node showing a text, e.g. the praise word.
+    /// </summary>
+    public static GameObject Hidden(GameObject parent, string name, float x = 0f, float y = 0f)
+    {
+        GameObject go = Label(parent, name, string.Empty, x, y).gameObject;
+        go.SetActive(false);
+        return go;
+    }
 }
