@@ -35,6 +35,7 @@ public static class MainScene
         all.Add(CompleteBuilder.BuildComplete(layers, awingCoin));
         all.Add(CompleteBuilder.BuildExtraWords(layers));
         all.Add(CompleteBuilder.BuildMenu(layers));
+        all.Add(ShopBuilder.Build(layers));
         foreach (LayerMain layer in all)
         {
             layer.m_GameMain = gameMain;

@@ -26,6 +26,9 @@ public static class PrefabBuilder
         UIBuilder.GeneralDialogPrefab("QuitDailyChallengeDialog", "Leave the challenge? Your score will be lost.", "btn_negative", "btn_positive");
         UIBuilder.GeneralDialogPrefab("RequestDialog", "Please wait...");
         UIBuilder.GeneralDialogPrefab("RedeemCoinDialog", "You got coins!", "btn_positive");
+        UIBuilder.GeneralDialogPrefab("WatchVideoDialog", "Watch a video for 25 coins?", "btn_positive", "btn_close");
+        UIBuilder.GeneralDialogPrefab("AwingChestDialog", "Watch a video to open the chest?", "btn_positive", "btn_close");
+        UIBuilder.GeneralDialogPrefab("MatrixAwingChestDialog", "Watch a video for a free prop?", "btn_positive", "btn_close");
 
         BuildSignInDialog(awingCoin);
         BuildSupportDialog();
