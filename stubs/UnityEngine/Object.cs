@@ -33,9 +33,9 @@ namespace UnityEngine
         {
             if (!IsAlive(obj)) return;
             if (t > 0f) { PlayerLoop.Schedule(t, () => Destroy(obj, 0f)); return; }
-            obj.DestroyNow();
+            PlayerLoop.DestroyAtEndOfFrame(obj);
         }
-        public static void DestroyImmediate(Object obj) { Destroy(obj, 0f); }
+        public static void DestroyImmediate(Object obj) { if (IsAlive(obj)) obj.DestroyNow(); }
         public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
         public static void DontDestroyOnLoad(Object target) { }
 

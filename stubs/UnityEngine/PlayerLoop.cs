@@ -21,6 +21,7 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> sBehaviours = new List<MonoBehaviour>();
         static readonly List<Invocation> sInvokes = new List<Invocation>();
         static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
+        static readonly List<Object> sToDestroy = new List<Object>();
         static long sOrder;
 
         public static int frameCount { get; private set; }
@@ -58,6 +59,19 @@ namespace UnityEngine
         }
 
         internal static void AddCoroutine(Coroutine c) { sCoroutines.Add(c); }
+
+        // As in Unity, Destroy takes effect at the end of the frame.
+        internal static void DestroyAtEndOfFrame(Object obj) { if (!sToDestroy.Contains(obj)) sToDestroy.Add(obj); }
+
+        static void DestroyPending()
+        {
+            while (sToDestroy.Count > 0)
+            {
+                Object obj = sToDestroy[0];
+                sToDestroy.RemoveAt(0);
+                if (Object.IsAlive(obj)) obj.DestroyNow();
+            }
+        }
 
         internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
         {
@@ -127,6 +141,7 @@ namespace UnityEngine
             RunDueInvokes();
             foreach (Coroutine c in sCoroutines.ToArray()) StepCoroutine(c);
             sCoroutines.RemoveAll(c => c.mDone);
+            DestroyPending();
             Input.EndFrame();
         }
 
@@ -165,8 +180,9 @@ namespace UnityEngine
         // Forgets every object and pending call: a fresh engine, as after a restart of the app.
         public static void Reset()
         {
-            foreach (GameObject root in GameObject.sRoots.ToArray()) Object.Destroy(root);
+            foreach (GameObject root in GameObject.sRoots.ToArray()) Object.DestroyImmediate(root);
             GameObject.sRoots.Clear();
+            sToDestroy.Clear();
             sBehaviours.Clear();
             sInvokes.Clear();
             sCoroutines.Clear();
