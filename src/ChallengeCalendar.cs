@@ -245,7 +245,7 @@ public class ChallengeCalendar : MonoBehaviour {
     		break;
     	case "day_item(Clone)":
     		int nextDayHash = SceneUtil.GetTagData(go);
-    		if(DailyScoreUtil.GetMonthDayHash(nextDayHash)!= DateTime.Now.Month)
+    		if(DailyScoreUtil.GetMonthDayHash(nextDayHash)!= DateTime.Now.Month || nextDayHash > mTodayHash)
     		{
     		    return;
     		}

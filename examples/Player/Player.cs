@@ -125,9 +125,19 @@ public static class Player
         return null;
     }
 
-    // An object of that name (name:N for the N-th) that something on the screen can be dragged across.
+    // An object of that name (name:N for the N-th) that something on the screen can be dragged across;
+    // rRcC is the letter at row R, column C of the letter matrix (row 0 at the bottom).
     static GameObject FindDraggable(string name)
     {
+        System.Text.RegularExpressions.Match cell = System.Text.RegularExpressions.Regex.Match(name, "^r([0-9]+)c([0-9]+)$");
+        if (cell.Success)
+        {
+            foreach (GameObject layer in Layers(true))
+                foreach (MatrixLetter letter in layer.GetComponentsInChildren<MatrixLetter>())
+                    if (letter.gameObject.activeSelf && letter.row == int.Parse(cell.Groups[1].Value) && letter.col == int.Parse(cell.Groups[2].Value))
+                        return letter.gameObject;
+            return null;
+        }
         int nth;
         int colon = name.LastIndexOf(':');
         if (colon > 0 && int.TryParse(name.Substring(colon + 1), out nth)) name = name.Substring(0, colon);
@@ -251,10 +261,51 @@ public static class Player
         }
     }
 
+    // The letter matrix, top row first: a letter with a hint in brackets; rows numbered as in rRcC.
+    static void DescribeMatrix(LetterMatrix matrix, StringBuilder sb)
+    {
+        Dictionary<int, MatrixLetter> letters = new Dictionary<int, MatrixLetter>();
+        foreach (MatrixLetter letter in matrix.GetComponentsInChildren<MatrixLetter>())
+            if (letter.gameObject.activeSelf && letter.row >= 0 && letter.row < matrix.m_Rows) letters[letter.row * 100 + letter.col] = letter;
+        for (int r = matrix.m_Rows - 1; r >= 0; r--)
+        {
+            StringBuilder line = new StringBuilder("  r" + r + " |");
+            for (int c = 0; c < matrix.m_Cols; c++)
+            {
+                MatrixLetter letter;
+                if (!letters.TryGetValue(r * 100 + c, out letter)) line.Append("   ");
+                else if (letter.hint) line.Append('[').Append(char.ToUpper(letter.letter)).Append(']');
+                else line.Append(' ').Append(char.ToUpper(letter.letter)).Append(' ');
+            }
+            sb.AppendLine(line.ToString());
+        }
+    }
+
+    // A calendar of days, a week a line: > chosen, * star, . a day before today without a star.
+    static void DescribeDays(Transform days, StringBuilder sb, List<string> buttons)
+    {
+        StringBuilder line = new StringBuilder();
+        int n = 0;
+        foreach (Transform item in days)
+        {
+            bool valid = item.childCount > 0 && item.GetChild(0).gameObject.activeSelf;
+            string mark = " ";
+            if (valid && item.Find("content/bg_today") != null && item.Find("content/bg_today").gameObject.activeSelf) mark = ">";
+            string text = valid ? item.GetComponentInChildren<Text>().text : string.Empty;
+            string after = valid && item.Find("content/star") != null && item.Find("content/star").gameObject.activeSelf ? "*"
+                : valid && item.Find("content/bg_before") != null && item.Find("content/bg_before").gameObject.activeSelf ? "." : " ";
+            line.Append(mark).Append(text.PadLeft(2)).Append(after).Append(' ');
+            if (valid && item.GetComponent<Button>() != null && !buttons.Contains(item.name)) buttons.Add(item.name);
+            if (++n % 7 == 0) { if (line.ToString().Trim().Length > 0) sb.AppendLine("  " + line.ToString().TrimEnd()); line.Clear(); }
+        }
+    }
+
     static void Describe(Transform t, StringBuilder sb, List<string> buttons)
     {
         if (!t.gameObject.activeSelf) return;
         if (t.GetComponent<CrosswordPanel>() != null) { DescribePanel(t, sb); return; }
+        if (t.GetComponent<LetterMatrix>() != null) DescribeMatrix(t.GetComponent<LetterMatrix>(), sb);
+        if (t.GetComponent<GridLayoutGroup>() != null) { DescribeDays(t, sb, buttons); return; }
         if (t.GetComponent<Keyboard>() != null)
         {
             List<string> keys = new List<string>();

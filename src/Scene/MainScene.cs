@@ -36,6 +36,9 @@ public static class MainScene
         all.Add(CompleteBuilder.BuildExtraWords(layers));
         all.Add(CompleteBuilder.BuildMenu(layers));
         all.Add(ShopBuilder.Build(layers));
+        all.Add(DailyChallengeBuilder.Build(layers, awingCoin));
+        all.Add(MatrixModeBuilder.Build(layers, awingCoin));
+        all.Add(DailyChallengeBuilder.BuildComplete(layers));
         foreach (LayerMain layer in all)
         {
             layer.m_GameMain = gameMain;

@@ -80,6 +80,28 @@ public static class PrefabBuilder
         UIBuilder.GeneralDialogPrefab("GuideDailyChallenge2", "Tap the challenge.");
         GameObject themeUnlock = UIBuilder.GeneralDialogPrefab("GuideThemeUnlock", "A new theme is unlocked!", "btn_positive", "btn_close");
         themeUnlock.AddComponent<TagData>();
+
+        GameObject target = UIBuilder.GeneralDialogPrefab("DailyChallengeTargetScore", "TARGET", "btn_positive");
+        UIBuilder.Label(target, "date_text", string.Empty, 0f, 100f);
+        UIBuilder.Label(target, "difficulty", string.Empty, 0f, 0f);
+        UIBuilder.Label(target, "target_score", string.Empty, 0f, -100f);
+        string[] matrixGuides = {
+            "Drag across the letters to make the word WORD.", "Words can go backwards: make CAT.",
+            "Words can turn and go diagonally: make GAME.", "Now find a word of your own.", "Make as many points as you can before the time is up!"
+        };
+        for (int i = 0; i < matrixGuides.Length; i++)
+        {
+            GameObject guide = UIBuilder.DialogPrefab<MatrixModeGuideDialog>("MatrixModeGuide" + (i + 1), "UIRes/Dialog/MatrixModeGuide" + (i + 1), matrixGuides[i], "btn_positive");
+            UIBuilder.Node(guide, "hand", 0f, 0f, 80f, 80f);
+        }
+        string[] propGuides = { "A hint shows you a word.", "Shuffle mixes the letters.", "Add a minute to the clock." };
+        for (int i = 0; i < propGuides.Length; i++)
+        {
+            GameObject guide = UIBuilder.GeneralDialogPrefab("MatrixModeGuideProps" + (i + 1), propGuides[i]);
+            UIBuilder.Node(guide, "gray", 100f - i * 200f, -780f, 160f, 160f);
+        }
+        UIBuilder.GeneralDialogPrefab("GuideDailyChallenge3", "Tap START to play today's challenge.");
+        UIBuilder.GeneralDialogPrefab("BackToCrossword", "Go back to the crossword levels?", "btn_positive", "btn_close");
         UIBuilder.Picture(themeUnlock, "theme", 0f, 0f, 400f, 600f);
     }
 

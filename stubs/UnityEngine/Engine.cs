@@ -171,22 +171,49 @@ namespace UnityEngine
         public string clipName;
     }
 
-    // Keeps the parameters it was given and the state it was told to play.
-    public class Animator : Behaviour
+    // Keeps the parameters it was given and the state it was told to play. Animation events stand in
+    // for those of the clips: AddEvent(name, time, method) calls method, time seconds after the state
+    // or trigger of that name starts (the empty name: when the object is enabled), on the first
+    // object upwards from the animator that has it.
+    public class Animator : MonoBehaviour
     {
         readonly Dictionary<string, object> mParameters = new Dictionary<string, object>();
+        List<KeyValuePair<string, KeyValuePair<float, string>>> mEvents = new List<KeyValuePair<string, KeyValuePair<float, string>>>();
         public float speed = 1f;
         public string currentState { get; private set; } = string.Empty;
         public string lastTrigger { get; private set; } = string.Empty;
 
-        public void SetTrigger(string name) { lastTrigger = name; mParameters[name] = true; }
+        public void AddEvent(string stateOrTrigger, float time, string methodName)
+        {
+            mEvents.Add(new KeyValuePair<string, KeyValuePair<float, string>>(stateOrTrigger, new KeyValuePair<float, string>(time, methodName)));
+        }
+
+        void Fire(string name)
+        {
+            foreach (var e in mEvents)
+            {
+                if (e.Key != name) continue;
+                string method = e.Value.Value;
+                PlayerLoop.Schedule(e.Value.Key, () =>
+                {
+                    if (!IsAlive(this) || !gameObject.activeInHierarchy) return;
+                    for (Transform t = transform; t != null; t = t.parent)
+                        foreach (MonoBehaviour mb in t.GetComponents<MonoBehaviour>())
+                            if (Component.FindMethod(mb.GetType(), method, 0) != null) { t.gameObject.SendMessage(method); return; }
+                });
+            }
+        }
+
+        void OnEnable() { Fire(string.Empty); }
+
+        public void SetTrigger(string name) { lastTrigger = name; mParameters[name] = true; Fire(name); }
         public void ResetTrigger(string name) { mParameters.Remove(name); }
-        public void SetBool(string name, bool value) { mParameters[name] = value; }
+        public void SetBool(string name, bool value) { mParameters[name] = value; if (value) Fire(name); }
         public bool GetBool(string name) { return mParameters.TryGetValue(name, out object v) && v is bool b && b; }
         public void SetInteger(string name, int value) { mParameters[name] = value; }
         public int GetInteger(string name) { return mParameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
         public void SetFloat(string name, float value) { mParameters[name] = value; }
-        public void Play(string stateName) { currentState = stateName; }
+        public void Play(string stateName) { currentState = stateName; Fire(stateName); }
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new[] { new AnimatorClipInfo { clipName = currentState } }; }
     }
 
