@@ -12,7 +12,30 @@ public class GiftEntranceController : MonoBehaviour
     private readonly List<Action> mNotNeedShowListeners = new List<Action>();
     private GameObject mEntrance;
 
+    void Awake()
+    {
+        PromotionalGift.AddPromotionalGiftListener(OnPromotionalGiftUpdate);
+    }
+
+    void OnDestroy()
+    {
+        PromotionalGift.RemovePromotionalGiftListener(OnPromotionalGiftUpdate);
+    }
+
+    // The gift got ready, or its time runs or is up: show or hide the entrance.
+    private void OnPromotionalGiftUpdate(int timeState)
+    {
+        ShowEntrance();
+    }
+
     public void OnShow()
+    {
+        ShowEntrance();
+        // The layer adds its listeners after OnShow: decide in the next frame.
+        Invoke("CheckPromotionalGiftDialog", 0f);
+    }
+
+    private void ShowEntrance()
     {
         if (PromotionalGift.CanShow())
         {
@@ -38,8 +61,6 @@ public class GiftEntranceController : MonoBehaviour
         {
             mEntrance.SetActive(false);
         }
-        // The layer adds its listeners after OnShow: decide in the next frame.
-        Invoke("CheckPromotionalGiftDialog", 0f);
     }
 
     private LayerMain GetComponentInParentLayer()

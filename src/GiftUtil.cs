@@ -38,8 +38,16 @@ public class GiftUtil
             return;
         }
         GameMain gameMain = GameObject.Find("/Canvas").GetComponent<GameMain>();
-        Dialog dialog = gameMain.AddLayer(prefab) as Dialog;
-        dialog.m_GameMain = gameMain;
+        Dialog dialog;
+        if (gameMain.IsLayerAttached(prefab.name))
+        {
+            dialog = gameMain.PushLayer(prefab.name) as Dialog;
+        }
+        else
+        {
+            dialog = gameMain.AddLayer(prefab) as Dialog;
+            dialog.m_GameMain = gameMain;
+        }
         GameData.GetInstance().SetLong(KeyDef.GD_LAST_PROMOTIONAL_GIFT_DIALOG_SHOW_TIME, TimeUtil.GetCurrentTimeStamp());
         dialog.listener = delegate (Dialog dialog2, GameObject go)
         {

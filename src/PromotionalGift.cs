@@ -386,7 +386,7 @@ public class PromotionalGift : MonoBehaviour {
 	private void OnAssetsDownloadFinish(int[] incompletes){
 		//有不完整的
 		if (incompletes.Length > 0 && tryGetConfigCount++ <= GET_CONFIG_COUNT_LIMIT) {
-            DownloadFilesAsync(CONFIG_NAME, m_FileNames, m_Urls, OnAssetsDownloadFinish);
+            DownloadFilesAsync(CONFIG_NAME, m_FileNames, m_Urls, (failed) => CheckAssetsAsync(CONFIG_NAME, m_FileNames, m_Md5, OnAssetsDownloadFinish));
 		} else {//没有不完整的，或已达数限
             if (incompletes.Length > 0)
             {

@@ -112,7 +112,7 @@ public class PropUtil : MonoBehaviour
             {
                 SceneUtil.SetText(text, textInfo);
             }
-            SetHintPriceCoinTextColor(userCoins, text);
+            SetHintPriceCoinTextColor(userCoins, hint);
         }
 	}
 	

@@ -19,6 +19,7 @@ public abstract class CrosswordTest : GameTest
         gameData.SetBool("guide_daily_challenge", true);
         gameData.SetBool("guide_rate_finished", true);
         gameData.SetString("last_sign_in_reward_time", System.DateTime.Now.ToString("yyyy-MM-dd"));
+        gameData.SetString("last_promotional_gift_last_buy_name", "gift_pack_1");
         StartGame();
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,23 +12,41 @@ public abstract class GameTest : IDisposable
     protected readonly string mDataPath;
     protected GameMain mGameMain;
 
+    // The game writes files from other threads, so a test's folder stays until the next run starts.
+    static readonly string sRoot = Path.Combine(Path.GetTempPath(), "wordgame-tests");
+
+    static GameTest()
+    {
+        try { Directory.Delete(sRoot, true); } catch (IOException) { }
+    }
+
     protected GameTest()
     {
-        mDataPath = Path.Combine(Path.GetTempPath(), "wordgame-test-" + Guid.NewGuid().ToString("N"));
+        mDataPath = Path.Combine(sRoot, Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(mDataPath);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", mDataPath);
         PlayerPrefs.Reload();
         Debug.output = null;
     }
 
-    // A new start of the app: what a new process would have.
+    // A new start of the app: the static state a new process would have.
     protected void StartGame()
     {
         HomeMain.mHasShowLoginRewardDialog = false;
         SupportMain.sAddCoin = 0;
+        LuckyConfig.mRewardBean = null;
+        ResetStatic(typeof(PromotionalGift), "m_IsReady", false);
+        foreach (var list in new[] { (typeof(AdManager), "sListeners"), (typeof(BillingManager), "sListeners"),
+                                     (typeof(ThemeManager), "mThemeChangeListeners"), (typeof(PromotionalGift), "mPromotionalGiftUpdateListeners") })
+            ((System.Collections.IList)list.Item1.GetField(list.Item2, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         AndroidHost.GameHost.Install();
         mGameMain = MainScene.Build();
         PlayerLoop.Run(1f);
+    }
+
+    static void ResetStatic(Type type, string field, object value)
+    {
+        type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
     }
 
     protected void Restart()
@@ -61,6 +80,5 @@ public abstract class GameTest : IDisposable
     public virtual void Dispose()
     {
         PlayerLoop.Reset();
-        try { Directory.Delete(mDataPath, true); } catch (IOException) { }
     }
 }

@@ -33,6 +33,25 @@ public static class PrefabBuilder
         BuildSignInDialog(awingCoin);
         BuildSupportDialog();
         BuildGuides();
+        BuildPromotionalGift();
+    }
+
+    // What the promotional gift's asset bundle holds.
+    private static void BuildPromotionalGift()
+    {
+        GameObject entrance = UIBuilder.Prefab("gift_entrance", "PromotionalGift/gift_entrance");
+        (entrance.transform as RectTransform).sizeDelta = new Vector2(160f, 160f);
+        entrance.AddComponent<Image>();
+        UIBuilder.Label(entrance, "time_text", string.Empty, 0f, -90f);
+
+        GameObject dialog = UIBuilder.DialogPrefab<Dialog>("gift_dialog", "PromotionalGift/gift_dialog", "SPECIAL OFFER: 800 coins and no ads for 30 days", "button_promotional_gift", "btn_close");
+        UIBuilder.Label(dialog, "timer", string.Empty, 0f, 100f);
+
+        GameObject shopItem = UIBuilder.Prefab("gift_shop_item", "PromotionalGift/gift_shop_item");
+        (shopItem.transform as RectTransform).sizeDelta = new Vector2(900f, 300f);
+        UIBuilder.Label(shopItem, "title", "SPECIAL OFFER", 0f, 100f);
+        UIBuilder.Label(shopItem, "time_text", string.Empty, 0f, 30f);
+        SceneUtil.SetTagData(UIBuilder.Button(shopItem, "button_promotional_gift", 0f, -80f), 7);
     }
 
     public static GameObject BuildAwingChest()

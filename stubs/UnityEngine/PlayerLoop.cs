@@ -174,7 +174,13 @@ namespace UnityEngine
         public static void Run(float seconds, float frame = 1f / 30f)
         {
             float end = Time.time + seconds;
-            while (Time.time + frame * 0.5f < end) Step(frame);
+            int frames = 0;
+            while (Time.time + frame * 0.5f < end)
+            {
+                // A little real time each game second, for the work the game hands to other threads.
+                if (frames++ % 5 == 0) System.Threading.Thread.Sleep(1);
+                Step(frame);
+            }
         }
 
         // Forgets every object and pending call: a fresh engine, as after a restart of the app.
