@@ -65,6 +65,17 @@ public abstract class GameTest : IDisposable
         }
     }
 
+    // Runs frames while the game's background threads get real time, until the condition holds or time is out.
+    protected static bool WaitFor(Func<bool> condition, int milliseconds = 5000)
+    {
+        for (int waited = 0; !condition() && waited < milliseconds; waited += 50)
+        {
+            System.Threading.Thread.Sleep(50);
+            PlayerLoop.Run(0.2f);
+        }
+        return condition();
+    }
+
     protected static string Text(string name)
     {
         GameObject go = Player.FindOnScreen(name, typeof(UnityEngine.UI.Text));

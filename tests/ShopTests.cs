@@ -79,8 +79,7 @@ public class GiftOfferTests : CrosswordTest
     {
         StartAtLevel(2);
         GameData.GetInstance().SetString("last_promotional_gift_last_buy_name", string.Empty);
-        Do("wait 3");
-        Assert.True(PromotionalGift.IsReady());
+        Assert.True(WaitFor(PromotionalGift.IsReady));
         Assert.StartsWith("OFFER ENDS IN:", PromotionalGift.getInstance().LoadPromotionalGiftDialogPrefab().transform.Find("timer").GetComponent<UnityEngine.UI.Text>().text);
         Do("click play_", "wait 2");
         Assert.Matches("^[0-9]+D [0-9]+H$", Text("time_text"));
@@ -106,13 +105,11 @@ public class GiftOfferTests : CrosswordTest
             Directory.CreateDirectory(Path.Combine(WWW.cdnFolder, "gift"));
             File.WriteAllText(Path.Combine(WWW.cdnFolder, "gift", "gift_pack_1"), "gift_entrance=PromotionalGift/gift_entrance\n");
             StartAtLevel(2);
-            Do("wait 3");
-            Assert.False(PromotionalGift.IsReady());
+            Assert.False(WaitFor(PromotionalGift.IsReady, 1500));
 
             File.Delete(Path.Combine(WWW.cdnFolder, "gift", "gift_pack_1"));
             Restart();
-            Do("wait 3");
-            Assert.False(PromotionalGift.IsReady());
+            Assert.False(WaitFor(PromotionalGift.IsReady, 1500));
             Do("click play_", "wait 2");
             Assert.DoesNotContain("gift_entrance(Clone)", Player.Screen());
         }

@@ -39,6 +39,7 @@ public static class MainScene
         all.Add(DailyChallengeBuilder.Build(layers, awingCoin));
         all.Add(MatrixModeBuilder.Build(layers, awingCoin));
         all.Add(DailyChallengeBuilder.BuildComplete(layers));
+        all.Add(ThemeShopBuilder.Build(layers));
         foreach (LayerMain layer in all)
         {
             layer.m_GameMain = gameMain;

@@ -34,6 +34,56 @@ public static class PrefabBuilder
         BuildSupportDialog();
         BuildGuides();
         BuildPromotionalGift();
+        BuildLoginRewardDialog(awingCoin);
+        UIBuilder.GeneralDialogPrefab("GdprCancelAuthorizeDialog", "Withdraw your consent to personalised ads?", "btn_negative", "btn_positive", "btn_close");
+    }
+
+    public const float CHEST_OPEN_ANIMATION = 1f;
+
+    private static void BuildLoginRewardDialog(GameObject awingCoin)
+    {
+        GameObject go = UIBuilder.Prefab("LoginRewardDialog", "UIRes/LoginReward/LoginRewardDialog");
+        UIBuilder.Picture(go, "coin_icon", 180f, 850f, 80f, 80f);
+        GameObject pickUp = UIBuilder.Label(go, "text_pick_up", "PICK A CHEST", 0f, 500f).gameObject;
+        GameObject congratulation = UIBuilder.Label(go, "text_congratulation", "CONGRATULATIONS!", 0f, 500f).gameObject;
+        congratulation.SetActive(false);
+
+        GameObject[] chests = new GameObject[3];
+        Animator[] animators = new Animator[3];
+        GameObject[] closes = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            chests[i] = UIBuilder.Node(go, "chest_" + (i + 1), (i - 1) * 320f, 0f, 280f, 280f);
+            animators[i] = chests[i].AddComponent<Animator>();
+            animators[i].AddEvent("OpenChest", CHEST_OPEN_ANIMATION, "AfterChestOpen");
+            animators[i].AddEvent("OpenChest", CHEST_OPEN_ANIMATION, "ShowCongratulationText");
+            closes[i] = UIBuilder.Button(chests[i], "chest_close_" + (i + 1), 0f, 0f, 280f, 280f);
+        }
+
+        GameObject rewardCoin = UIBuilder.Node(go, "reward_coin", 0f, -350f, 600f, 300f);
+        UIBuilder.Label(rewardCoin, "get_coin", string.Empty, 0f, 60f);
+        UIBuilder.Button(rewardCoin, "collect_coin", 0f, -80f);
+        rewardCoin.SetActive(false);
+        GameObject rewardDiscount = UIBuilder.Node(go, "reward_discount", 0f, -350f, 600f, 300f);
+        UIBuilder.Label(rewardDiscount, "discount_text", "HALF-PRICE HINTS FOR AN HOUR", 0f, 60f);
+        UIBuilder.Button(rewardDiscount, "collect_discount", 0f, -80f);
+        rewardDiscount.SetActive(false);
+
+        ChestAnimEvent events = go.AddComponent<ChestAnimEvent>();
+        events.m_RewardCoin = rewardCoin;
+        events.m_RewardDiscount = rewardDiscount;
+        events.m_TextPickUp = pickUp;
+        events.m_TextCongratulation = congratulation;
+
+        LoginRewardDialog dialog = go.AddComponent<LoginRewardDialog>();
+        dialog.m_DestroyOnClose = true;
+        dialog.m_chest1 = chests[0];
+        dialog.m_chest2 = chests[1];
+        dialog.m_chest3 = chests[2];
+        dialog.m_ChestAnimators = animators;
+        dialog.m_ChestCloses = closes;
+        dialog.m_AwingCoin = awingCoin;
+        dialog.m_CoinIcon = SceneUtil.FindChild(go, "coin_icon");
     }
 
     // What the promotional gift's asset bundle holds.
