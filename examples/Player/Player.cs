@@ -138,10 +138,7 @@ public static class Player
                         return letter.gameObject;
             return null;
         }
-        int nth;
-        int colon = name.LastIndexOf(':');
-        if (colon > 0 && int.TryParse(name.Substring(colon + 1), out nth)) name = name.Substring(0, colon);
-        else nth = 1;
+        int nth = Nth(ref name);
         foreach (GameObject layer in Layers(true))
         {
             List<GameObject> found = new List<GameObject>();
@@ -196,10 +193,7 @@ public static class Player
     // An active object of that name (name:N for the N-th) in the topmost layer that has one, else anywhere active.
     public static GameObject FindOnScreen(string name, Type component)
     {
-        int nth = 1;
-        int colon = name.LastIndexOf(':');
-        if (colon > 0 && int.TryParse(name.Substring(colon + 1), out nth)) name = name.Substring(0, colon);
-        else nth = 1;
+        int nth = Nth(ref name);
         foreach (GameObject layer in Layers(true))
         {
             List<GameObject> found = new List<GameObject>();
@@ -208,6 +202,19 @@ public static class Player
         }
         GameObject go = GameObject.Find(name);
         return go != null && (component == null || go.GetComponent(component) != null) ? go : null;
+    }
+
+    // "name:N" stands for the N-th object of that name (from 1).
+    static int Nth(ref string name)
+    {
+        int nth;
+        int colon = name.LastIndexOf(':');
+        if (colon > 0 && int.TryParse(name.Substring(colon + 1), out nth))
+        {
+            name = name.Substring(0, colon);
+            return nth;
+        }
+        return 1;
     }
 
     static void Collect(Transform t, string name, Type component, List<GameObject> found)
