@@ -54,7 +54,6 @@ public class BillingManager
 
     private static void Purchase(string sku, int index, int coins, bool removeAds)
     {
-        AppUtils.Upload101("word_pay_start", sku, string.Empty + m_Entrance, index);
         StandInStore.InitiatePurchase(sku,
             delegate (Product product)
             {
@@ -68,7 +67,6 @@ public class BillingManager
                 {
                     gameData.SetString(KeyDef.GD_LAST_PROMOTIONAL_GIFT_BUY_NAME, PromotionalGift.m_FileNames[0]);
                 }
-                AppUtils.Upload101("word_pay_success", sku, string.Empty + m_Entrance, index, true);
                 foreach (OnPurchaseUpdate listener in sListeners.ToArray())
                 {
                     listener(removeAds, coins, index, true);

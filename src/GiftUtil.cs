@@ -54,7 +54,6 @@ public class GiftUtil
             switch (go.name)
             {
                 case "button_promotional_gift":
-                    BillingManager.m_Entrance = 2;
                     BillingManager.StartPurchasePromotionalGiftSku();
                     break;
                 case "btn_close":

@@ -114,7 +114,6 @@ public class ThemeShopMain : LayerMain
                 }
                 gameData.AddInt(KeyDef.GD_COINS, -item.coin);
                 SceneUtil.SetText(SceneUtil.FindChild(gameObject, "coin_text"), string.Empty + gameData.GetInt(KeyDef.GD_COINS));
-                AppUtils.Upload101WithTab("word_themes_buy", string.Empty + item.coin, item.id);
                 Select(item);
                 break;
         }

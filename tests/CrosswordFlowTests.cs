@@ -175,3 +175,29 @@ public class CrosswordRuleTests : CrosswordTest
         Assert.Equal(2, Grid().Split('$').Length - 1);
     }
 }
+
+public class HintPriceTests : CrosswordTest
+{
+    [Fact]
+    public void TheHintCostsLessDuringALoginDiscountOrAnOpenActivity()
+    {
+        StartAtLevel(2, 300);
+        Do("click play_", "wait 2");
+        Assert.Equal("50", Text("hint_price_text"));
+
+        GameData gameData = GameData.GetInstance();
+        gameData.SetBool("has_discount", true);
+        gameData.SetString("discount_end_time", System.DateTime.Now.AddMinutes(-10).ToString());
+        Do("click menu", "click home", "click play_", "wait 2");
+        Assert.Equal("25", Text("hint_price_text"));
+        Do("click hint", "wait 1");
+        Assert.Equal(275, Coins());
+
+        gameData.SetString("hint_activity_config_cache", "{\"start_time\":\"" + System.DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss")
+            + "\",\"end_time\":\"" + System.DateTime.Now.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") + "\",\"price\":\"30\"}");
+        Do("click menu", "click home", "click play_", "wait 2");
+        Assert.Equal("30", Text("hint_price_text"));
+        Do("click hint", "wait 1");
+        Assert.Equal(245, Coins());
+    }
+}
