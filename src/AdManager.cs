@@ -15,17 +15,12 @@ public class AdManager : MonoBehaviour
     public const int MSG_WATCH_VIDEO = 4003;
     public const int MSG_AD_STATE = 4004;
 
-    public const int REWARD_VIDEO_STATE_NONE = 0;
-    public const int REWARD_VIDEO_STATE_START = 1;
     public const int REWARD_VIDEO_STATE_FINISH = 2;
-    public const int REWARD_VIDEO_STATE_FAIL = 3;
 
     public const int FULL_SCREEN_QUIT_GAME = 7797;
 
     public const int ENTRANCE_SHOP = 1;
-    public const int ENTRANCE_CROSSWORD_CHEST = 2;
     public const int ENTRANCE_COMPLETE = 3;
-    public const int ENTRANCE_MATRIX_CHEST = 4;
 
     public static int videoEntrance;
     public static bool isEnterGame;

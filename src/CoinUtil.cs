@@ -3,8 +3,6 @@ using UnityEngine.UI;
 
 public class CoinUtil
 {
-    public const int MAX_COINS = 1000000;
-
     /// <summary>
     /// Adds to the saved coins (never below 0 nor above the maximum) and shows them in coinText.
     /// </summary>
@@ -12,7 +10,7 @@ public class CoinUtil
     {
         GameData gameData = GameData.GetInstance();
         int coins = gameData.GetInt(KeyDef.GD_COINS);
-        if (coins + add < 0 || coins + add > MAX_COINS)
+        if (coins + add < 0 || coins + add > KeyDef.GD_MAX_COINS)
         {
             return false;
         }

@@ -85,7 +85,7 @@ public class KeyFrameAnimation : UIAnimation
             float s = Mathf.Lerp(a.scale, b.scale, k);
             mTarget.localPosition = mStartPosition + new Vector3(x, y, 0f);
             mTarget.localScale = mStartScale * s;
-            mTarget.localRotation = Quaternion.Euler(0f, 0f, Mathf.Lerp(a.rotation, b.rotation, k));
+            mTarget.localRotation = Quaternion.Euler(new Vector3(0f, 0f, Mathf.Lerp(a.rotation, b.rotation, k)));
         }
         return t < 1f;
     }

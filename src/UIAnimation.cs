@@ -12,11 +12,6 @@ public abstract class UIAnimation
     protected Transform mTarget;
     protected float mElapsed;
 
-    public Transform target
-    {
-        get { return mTarget; }
-    }
-
     public bool isRunning { get; private set; }
 
     protected void Begin(Transform target)
@@ -25,11 +20,6 @@ public abstract class UIAnimation
         mElapsed = 0f;
         isRunning = true;
         UIAnimationManager.Add(this);
-    }
-
-    public void Stop()
-    {
-        isRunning = false;
     }
 
     /// <summary>

@@ -21,10 +21,6 @@ namespace SimpleJSON
         {
             get { double v; return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? (int)v : 0; }
         }
-        public virtual float AsFloat
-        {
-            get { float v; return float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : 0f; }
-        }
         public virtual bool AsBool
         {
             get { bool v; return bool.TryParse(Value, out v) ? v : !string.IsNullOrEmpty(Value) && Value != "0"; }

@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         internal static bool sQuitRequested;
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static event Action quitting;
 
         public static string persistentDataPath
         {
@@ -32,7 +31,6 @@ namespace UnityEngine
         public static void Quit()
         {
             sQuitRequested = true;
-            quitting?.Invoke();
         }
 
         public static bool isQuitRequested { get { return sQuitRequested; } }
@@ -40,14 +38,13 @@ namespace UnityEngine
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Space = 32 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     public static class Input
     {
         static readonly HashSet<KeyCode> sDown = new HashSet<KeyCode>();
         public static bool GetKey(KeyCode key) { return sDown.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return sDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
 
         // Host side: the key is down during the next frame.
         public static void PressKey(KeyCode key) { sDown.Add(key); }
@@ -76,18 +73,10 @@ namespace UnityEngine
             }
         }
 
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
         public static int GetInt(string key, int defaultValue = 0) { return int.TryParse(GetString(key, null), out int v) ? v : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return float.TryParse(GetString(key, null), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float v) ? v : defaultValue;
-        }
         public static void SetString(string key, string value) { Values[key] = value ?? string.Empty; Save(); }
         public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
-        public static void SetFloat(string key, float value) { SetString(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save() { File.WriteAllText(sPath ?? Path.Combine(Application.persistentDataPath, "playerprefs.json"), JsonSerializer.Serialize(Values)); }
 
         // Host side: forget what was read, so that the next read comes from the file (a restart).
@@ -133,14 +122,12 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public int sortingOrder;
-        public Material material;
         public bool enabled = true;
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
-        public Color color = Color.white;
     }
 
     public class Canvas : Behaviour
@@ -207,7 +194,6 @@ namespace UnityEngine
         void OnEnable() { Fire(string.Empty); }
 
         public void SetTrigger(string name) { lastTrigger = name; mParameters[name] = true; Fire(name); }
-        public void ResetTrigger(string name) { mParameters.Remove(name); }
         public void SetBool(string name, bool value) { mParameters[name] = value; if (value) Fire(name); }
         public bool GetBool(string name) { return mParameters.TryGetValue(name, out object v) && v is bool b && b; }
         public void SetInteger(string name, int value) { mParameters[name] = value; }
@@ -220,9 +206,8 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public bool isPaused { get; private set; }
-        public void Play() { isPlaying = true; isPaused = false; }
-        public void Pause() { isPaused = true; }
+        public void Play() { isPlaying = true; }
+        public void Pause() { isPlaying = false; }
         public void Stop() { isPlaying = false; }
     }
 
@@ -230,8 +215,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public float volume = 1f;
-        public bool mute;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; }
         public void Stop() { isPlaying = false; }

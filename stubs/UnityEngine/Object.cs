@@ -168,7 +168,6 @@ namespace UnityEngine
         }
         public void CancelInvoke() { PlayerLoop.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { PlayerLoop.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return PlayerLoop.IsInvoking(this, methodName); }
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -184,10 +183,5 @@ namespace UnityEngine
             PlayerLoop.StepCoroutine(c);
             return c;
         }
-        public void StopCoroutine(IEnumerator routine) { PlayerLoop.StopCoroutines(this, routine); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.mDone = true; }
-        public void StopAllCoroutines() { PlayerLoop.StopCoroutines(this, null); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -53,11 +53,6 @@ namespace UnityEngine
             sInvokes.RemoveAll(i => ReferenceEquals(i.target, target) && (method == null || i.method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return sInvokes.Exists(i => ReferenceEquals(i.target, target) && i.method == method);
-        }
-
         internal static void AddCoroutine(Coroutine c) { sCoroutines.Add(c); }
 
         // As in Unity, Destroy takes effect at the end of the frame.
@@ -71,12 +66,6 @@ namespace UnityEngine
                 sToDestroy.RemoveAt(0);
                 if (Object.IsAlive(obj)) obj.DestroyNow();
             }
-        }
-
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine c in sCoroutines)
-                if (ReferenceEquals(c.mOwner, owner) && (routine == null || c.mRoutine == routine)) c.mDone = true;
         }
 
         internal static void StopCoroutinesOf(GameObject go)
@@ -200,10 +189,7 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
         public static float realtimeSinceStartup { get { return time; } }
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get { return PlayerLoop.frameCount; } }
 
         internal static void Advance(float dt)
         {

@@ -29,7 +29,6 @@ namespace UnityEngine
         public Transform GetChild(int index) { return mChildren[index]; }
         internal Transform[] ChildrenCopy() { return mChildren.ToArray(); }
         public IEnumerator GetEnumerator() { return ChildrenCopy().GetEnumerator(); }
-        public Transform root { get { Transform t = this; while (t.mParent != null) t = t.mParent; return t; } }
 
         public void SetParent(Transform p) { SetParent(p, true); }
 
@@ -54,7 +53,6 @@ namespace UnityEngine
             foreach (Transform c in ChildrenCopy()) c.SetParent(null, true);
         }
 
-        public int GetSiblingIndex() { return mParent == null ? 0 : mParent.mChildren.IndexOf(this); }
         public void SetSiblingIndex(int index)
         {
             if (mParent == null) return;
@@ -88,11 +86,6 @@ namespace UnityEngine
         {
             get { return mParent == null ? localPosition : mParent.TransformPoint(localPosition); }
             set { localPosition = mParent == null ? value : mParent.InverseTransformPoint(value); }
-        }
-
-        public Vector3 lossyScale
-        {
-            get { return mParent == null ? localScale : Vector3.Scale(mParent.lossyScale, localScale); }
         }
 
         public Vector3 TransformPoint(Vector3 p)
@@ -186,15 +179,6 @@ namespace UnityEngine
                 anchoredPosition += Vector2.Scale(offset, pivot);
             }
         }
-
-        public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size)
-        {
-            Rect pr = ParentRect;
-            if (axis == Axis.Horizontal) sizeDelta.x = size - pr.width * (anchorMax.x - anchorMin.x);
-            else sizeDelta.y = size - pr.height * (anchorMax.y - anchorMin.y);
-        }
-
-        public enum Axis { Horizontal, Vertical }
     }
 
     public static class RectTransformUtility

@@ -10,7 +10,6 @@ namespace UnityEngine.Events
     {
         readonly List<Action> mListeners = new List<Action>();
         public void AddListener(Action call) { mListeners.Add(call); }
-        public void RemoveListener(Action call) { mListeners.Remove(call); }
         public void RemoveAllListeners() { mListeners.Clear(); }
         public void Invoke() { foreach (Action a in mListeners.ToArray()) a(); }
     }
@@ -60,14 +59,9 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
         public float fillAmount = 1f;
-        public Type type;
-        public Material material;
     }
-
-    public class RawImage : Graphic { }
 
     public class Selectable : UIBehaviour
     {
@@ -132,20 +126,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public float verticalNormalizedPosition
-        {
-            get
-            {
-                float range = content.rect.height - View.rect.height;
-                return range <= 0f ? 0f : content.anchoredPosition.y / range;
-            }
-            set
-            {
-                float range = Mathf.Max(0f, content.rect.height - View.rect.height);
-                content.anchoredPosition = new Vector2(content.anchoredPosition.x, value * range);
-            }
-        }
-
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
             mDragStart = eventData.position;
@@ -167,14 +147,12 @@ namespace UnityEngine.UI
     public class LayoutElement : UIBehaviour
     {
         public float preferredWidth = -1f;
-        public float preferredHeight = -1f;
     }
 
     public class GridLayoutGroup : UIBehaviour
     {
         public RectOffset padding = new RectOffset();
         public Vector2 spacing;
-        public Vector2 cellSize = new Vector2(100f, 100f);
     }
 
     public static class LayoutRebuilder
