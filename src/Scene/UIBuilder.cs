@@ -55,11 +55,6 @@ public static class UIBuilder
         return go;
     }
 
-    public static T Add<T>(GameObject go) where T : Component
-    {
-        return go.AddComponent<T>();
-    }
-
     /// <summary>
     /// A prefab: kept under an inactive root outside the scene, and registered for Resources.Load when a path is given.
     /// </summary>

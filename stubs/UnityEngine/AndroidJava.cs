@@ -24,12 +24,6 @@ namespace UnityEngine
 
         internal AndroidJavaObject(Type type, object instance) { mType = type; mInstance = instance; }
 
-        public AndroidJavaObject(string className, params object[] args)
-        {
-            mType = Lookup(className);
-            mInstance = Activator.CreateInstance(mType, args);
-        }
-
         protected static Type Lookup(string className)
         {
             if (!sClasses.TryGetValue(className, out Type t))
@@ -67,10 +61,8 @@ namespace UnityEngine
         }
 
         public T Call<T>(string methodName, params object[] args) { return (T)Invoke(false, methodName, args, typeof(T)); }
-        public void Call(string methodName, params object[] args) { Invoke(false, methodName, args, typeof(object)); }
         public T CallStatic<T>(string methodName, params object[] args) { return (T)Invoke(true, methodName, args, typeof(T)); }
         public void CallStatic(string methodName, params object[] args) { Invoke(true, methodName, args, typeof(object)); }
-        public T Get<T>(string fieldName) { return (T)Get(false, fieldName, typeof(T)); }
         public T GetStatic<T>(string fieldName) { return (T)Get(true, fieldName, typeof(T)); }
         public void Dispose() { }
     }

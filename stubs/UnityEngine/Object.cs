@@ -43,7 +43,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone(original, parent); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             T copy = (T)Clone(original, null);
@@ -51,7 +50,6 @@ namespace UnityEngine
             if (go != null) { go.transform.position = position; go.transform.rotation = rotation; }
             return copy;
         }
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent); }
 
         static Object Clone(Object original, Transform parent)
         {
@@ -82,8 +80,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() where T : class { return mGameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() where T : class { return mGameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() where T : class { return mGameObject.GetComponentsInChildren<T>(); }
-        public void SendMessage(string methodName) { mGameObject.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { mGameObject.SendMessage(methodName, value); }
 
         internal override void DestroyNow()
         {
