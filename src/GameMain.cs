@@ -29,6 +29,7 @@ public class GameMain : LayerManager
         GameData gameData = GameData.GetInstance();
         SettingsMain.closeSound = gameData.GetBool(KeyDef.GD_SOUND_CLOSE);
         SettingsMain.closeMusic = gameData.GetBool(KeyDef.GD_MUSIC_CLOSE);
+        SettingsMain.closePermission = gameData.GetBool(KeyDef.GD_PERMISSION_CLOSE);
 
         InitLayers();
         PromotionalGift.CheckGiftConfig(this);

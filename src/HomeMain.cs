@@ -132,6 +132,22 @@ public class HomeMain : LayerMain {
 		}
 	}
 	
+	public override void OnTranslucentShow()
+	{
+		SupportMain.CheckRedeem(m_GameMain, OnRedeem);
+	}
+
+	private void OnRedeem(string type, int value)
+	{
+		switch (type)
+		{
+		case SupportMain.REDEEM_TYPE_COIN:
+			CoinUtil.AddCoin(value, null);
+			UpdateCoins();
+			break;
+		}
+	}
+	
 	public void UpdateCoins()
 	{
 		GameData gameData = GameData.GetInstance();

@@ -22,6 +22,7 @@ public class SettingsMain : Dialog
     {
         soundSwitch.Switch(closeSound);
         musicSwitch.Switch(closeMusic);
+        permissionSwitch.Switch(closePermission);
         m_PermissionItem.SetActive(GameData.GetInstance().GetBool("gdpr_setting_switch_active", false));
         if (m_GameMain.GetUnderLayer().name == "MatrixMode")
         {

@@ -81,7 +81,8 @@ public class GuideTests : CrosswordTest
         Do("click btn_positive");
         Assert.Equal(1, gameData.GetInt("selected_theme_id"));
         Assert.Equal("GuideThemeUnlock", GuideAt(8));
-        Do("click btn_close");
+        Do("click btn_positive");
+        Assert.Equal(2, gameData.GetInt("selected_theme_id"));
         Assert.Equal("GuideSpecialWord", GuideAt(10));
         Do("click btn_positive");
         Assert.Equal("GuideDailyChallengeUnlock", GuideAt(11));

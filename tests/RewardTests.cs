@@ -115,6 +115,22 @@ public class RedeemTests : CrosswordTest
         Assert.Equal(0, SupportMain.sAddCoin);
     }
 
+    [Fact]
+    public void ACodeRedeemedFromHomeIsPaidOnHomeAndOnlyOnce()
+    {
+        StartAtLevel(2);
+        Do("click setting", "click support", "type input_code WORDCOIN3", "click ok", "wait 1");
+        Assert.Equal("RedeemCoinDialog", Top());
+        Do("click btn_positive");
+        Assert.Equal("Home", Top());
+        Assert.Equal(128, Coins());
+        Assert.Equal("128", Text("coin_text"));
+
+        Restart();
+        Do("click setting", "click support");
+        Assert.Equal("Code has been used.", Redeem("WORDCOIN3"));
+    }
+
     string Redeem(string code)
     {
         Do("type input_code " + code, "click ok", "wait 1");
@@ -138,6 +154,11 @@ public class PrivacyTests : CrosswordTest
         Do("click btn_positive");
         Assert.True(GameData.GetInstance().GetBool("permission_open"));
         Assert.Contains(AndroidHost.GameHost.received, m => m.Contains("\"what\":4010"));
+
+        Restart();
+        Do("click setting");
+        Assert.Contains("permission_off", Player.Screen());
+        Assert.DoesNotContain("permission_on", Player.Screen());
     }
 }
 

@@ -307,6 +307,12 @@ public static class Player
         }
     }
 
+    static double Clockwise(LetterKey key)
+    {
+        double angle = Math.Atan2(key.x, key.y);
+        return angle < -1e-3 ? angle + 2 * Math.PI : angle;
+    }
+
     static void Describe(Transform t, StringBuilder sb, List<string> buttons)
     {
         if (!t.gameObject.activeSelf) return;
@@ -315,9 +321,10 @@ public static class Player
         if (t.GetComponent<GridLayoutGroup>() != null) { DescribeDays(t, sb, buttons); return; }
         if (t.GetComponent<Keyboard>() != null)
         {
-            List<string> keys = new List<string>();
-            foreach (LetterKey key in t.GetComponentsInChildren<LetterKey>()) keys.Add(key.name);
-            sb.AppendLine("  keys: " + string.Join(" ", keys));
+            // In the order of their places, clockwise from the top, so that a shuffle is seen.
+            List<LetterKey> keys = new List<LetterKey>(t.GetComponentsInChildren<LetterKey>());
+            keys.Sort((a, b) => Clockwise(a).CompareTo(Clockwise(b)));
+            sb.AppendLine("  keys: " + string.Join(" ", keys.ConvertAll(key => key.name)));
             return;
         }
         Text text = t.GetComponent<Text>();

@@ -147,7 +147,7 @@ public static class PrefabBuilder
         UIBuilder.GeneralDialogPrefab("GuideDailyChallengeUnlock", "The daily challenge is open!", "btn_positive");
         UIBuilder.GeneralDialogPrefab("GuideDailyChallenge1", "Open the menu to find the daily challenge.");
         UIBuilder.GeneralDialogPrefab("GuideDailyChallenge2", "Tap the challenge.");
-        GameObject themeUnlock = UIBuilder.GeneralDialogPrefab("GuideThemeUnlock", "A new theme is unlocked!", "btn_positive", "btn_close");
+        GameObject themeUnlock = UIBuilder.GeneralDialogPrefab("GuideThemeUnlock", "A new theme is unlocked!", "btn_positive");
         themeUnlock.AddComponent<TagData>();
 
         GameObject target = UIBuilder.GeneralDialogPrefab("DailyChallengeTargetScore", "TARGET", "btn_positive");

@@ -4,7 +4,9 @@
 // shown, the redeem-code server checks codes against a small table of its own, the theme store
 // has no network; analytics uploads and store, rate and feedback requests are logged.
 // Answers go back with UnityPlayer.UnitySendMessage(objectName, method, messageJson).
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text.Json;
 using UnityEngine;
 
@@ -25,7 +27,8 @@ namespace AndroidHost
             { "SPRING2020", "EXPIRED" },
             { "USEDCODE", "NO_REMAIN" },
         };
-        static readonly HashSet<string> sUsedCodes = new HashSet<string>();
+        // The codes already paid, kept across runs as the server would.
+        static string UsedCodesPath { get { return Path.Combine(Application.persistentDataPath, "host_used_codes.txt"); } }
 
         public static void Install()
         {
@@ -91,7 +94,8 @@ namespace AndroidHost
             string result;
             if (!sCodes.TryGetValue(code, out result)) return Answer(4113, 0, 0, "INVALID_CODE");
             if (!result.Contains("/")) return Answer(4113, 0, 0, result);
-            if (!sUsedCodes.Add(code)) return Answer(4113, 0, 0, "LIMIT_REACH");
+            if (File.Exists(UsedCodesPath) && Array.IndexOf(File.ReadAllLines(UsedCodesPath), code) >= 0) return Answer(4113, 0, 0, "LIMIT_REACH");
+            File.AppendAllLines(UsedCodesPath, new[] { code });
             return Answer(4113, 1, 0, result);
         }
     }
