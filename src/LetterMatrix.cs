@@ -286,6 +286,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
         letter.candidateWord = mInitLayoutWords[i].ToLower();
         letter.candidateDirection = UnityEngine.Random.Range(0, DR4.Length);
         letter.letter = SPACE;
+        letter.hint = false;
         letter.gameObject.SetActive(true);
         return letter;
     }

@@ -64,6 +64,7 @@ public class CalendarTests : DailyChallengeTest
         DateTime now = DateTime.Now;
         DateTime lastMonth = now.AddMonths(-1);
         GameData.GetInstance().SetInt("first_chllenge_month_hash", ChallengeCalendar.DayHash(lastMonth.Year, lastMonth.Month, 1));
+        DailyScoreUtil.SaveScore(ChallengeCalendar.DayHash(lastMonth.Year, lastMonth.Month, 1), 90);
         DailyScoreUtil.SaveScore(Today, 240);
         StartAtLevel(10);
         Do("click daily_challenge_", "wait 1");
@@ -89,6 +90,7 @@ public class CalendarTests : DailyChallengeTest
         Assert.False(SceneUtil.FindChild(calendar.gameObject, "next_month").activeSelf);
         Do("click prev_month", "wait 1");
         Assert.Equal(ChallengeCalendar.GetMonthShortName(lastMonth.Month), Text("month_text").Substring(0, 3));
+        Assert.Equal("90", Text("total_point"));
         Assert.False(SceneUtil.FindChild(calendar.gameObject, "prev_month").activeSelf);
         Do("click next_month", "wait 1");
         Assert.Equal(ChallengeCalendar.GetMonthShortName(now.Month), Text("month_text").Substring(0, 3));
@@ -129,6 +131,7 @@ public class MatrixModeTests : DailyChallengeTest
         StartAtLevel(10);
         Do("click daily_challenge_", "wait 1", "click start", "wait 4");
         Assert.Equal("MatrixModeGuide1", Top());
+        Assert.Null(SceneUtil.FindChild(mGameMain.GetCurrentLayer().gameObject, "btn_positive"));
         Do("drag r5c1 r5c2 r5c3 r5c4", "wait 3");
         Assert.Equal("MatrixModeGuide2", Top());
         Do("drag r4c3 r4c2 r4c1", "wait 3");
@@ -290,6 +293,7 @@ public class LetterMatrixRuleTests : DailyChallengeTest
             if (!l.gameObject.activeSelf || l.row >= matrix.m_Rows) continue;
             count++;
             Assert.Equal(MatrixLetterState.Normal, l.state);
+            Assert.False(l.hint);
             Assert.Equal(new Vector2((l.col - (matrix.m_Cols - 1) / 2f) * matrix.m_LetterWidth, (l.row + 0.5f) * matrix.m_LetterHeight), l.position);
         }
         Assert.Equal(matrix.m_Rows * matrix.m_Cols, count);

@@ -57,6 +57,7 @@ public static class DailyChallengeBuilder
         main.m_StartButton = start;
         main.m_Complete = complete;
         calendar.m_DailyChallengeMain = main;
+        calendar.m_TotalPoint = totalPoint;
         return main;
     }
 

@@ -160,7 +160,7 @@ public static class PrefabBuilder
         };
         for (int i = 0; i < matrixGuides.Length; i++)
         {
-            GameObject guide = UIBuilder.DialogPrefab<MatrixModeGuideDialog>("MatrixModeGuide" + (i + 1), "UIRes/Dialog/MatrixModeGuide" + (i + 1), matrixGuides[i], "btn_positive");
+            GameObject guide = UIBuilder.DialogPrefab<MatrixModeGuideDialog>("MatrixModeGuide" + (i + 1), "UIRes/Dialog/MatrixModeGuide" + (i + 1), matrixGuides[i], i < 3 ? new string[0] : new[] { "btn_positive" });
             UIBuilder.Node(guide, "hand", 0f, 0f, 80f, 80f);
         }
         string[] propGuides = { "A hint shows you a word.", "Shuffle mixes the letters.", "Add a minute to the clock." };
