@@ -79,11 +79,18 @@ public class GameMain : LayerManager
     }
 
     /// <summary>
-    /// Opens the crossword on that level; entrance tells where the player came from.
+    /// Opens the crossword on that level (past the last one, says that more are coming soon); entrance tells where the player came from.
     /// </summary>
     public void PlayLevel(int levelId, bool animate, int entrance)
     {
-        levelId = Mathf.Min(levelId, LevelManager.mAllLevelConfigs.Count);
+        if (levelId > LevelManager.mAllLevelConfigs.Count)
+        {
+            GeneralDialog.ShowGeneralDialog("ComingSoonDialog", this, delegate (Dialog dialog, GameObject go)
+            {
+                dialog.Dissmiss();
+            });
+            return;
+        }
         PushLayer("Crossword", animate, Message.Obtain(20002, levelId, 0, null));
     }
 
@@ -93,6 +100,7 @@ public class GameMain : LayerManager
         {
             LevelManager.sLevelFinished = levelId;
         }
+        GiftUtil.getInstance().CheckGrowthGift(LevelManager.sLevelFinished);
     }
 
     public static void PlaySound(string name)

@@ -22,12 +22,18 @@ public class CompleteTests : CrosswordTest
     }
 
     [Fact]
-    public void AfterTheLastLevelComingSoonReturnsHome()
+    public void TheLastLevelStartsTheLastGrowthGiftAndThenMoreAreComingSoon()
     {
-        StartAtLevel(11);
+        StartAtLevel(38);
         Do("click play_", "wait 2");
-        Play("stream"); Play("star"); Play("mate");
-        Do("wait 4", "click next");
+        Play("recent"); Play("enter"); Play("ten");
+        Do("wait 4");
+        Assert.True(GameData.GetInstance().GetLong("growth_gift_lv3_start_time") > 0);
+        Do("click next");
+        Assert.Equal("ComingSoonDialog", Top());
+        Do("click btn_positive", "wait 1");
+        Assert.Equal("Home", Top());
+        Do("click play_");
         Assert.Equal("ComingSoonDialog", Top());
         Do("click btn_positive", "wait 1");
         Assert.Equal("Home", Top());
@@ -124,14 +130,36 @@ public class CrosswordRuleTests : CrosswordTest
     public void LevelsLoadFromBothSheets()
     {
         LevelManager.LoadLevels();
-        Assert.Equal(12, LevelManager.mAllLevelConfigs.Count);
+        Assert.Equal(39, LevelManager.mAllLevelConfigs.Count);
         Assert.Equal(new List<string> { "planet", "plant", "net", "tape" }, CrosswordPanel.FindWordsInMap(LevelManager.mAllLevelConfigs[10].config));
         Assert.Equal(100, LevelManager.mAllLevelConfigs[3].progress);
         Assert.Equal(20, LevelManager.mAllLevelConfigs[3].coin);
+        foreach (Level level in LevelManager.mAllLevelConfigs)
+        {
+            SimpleJSON.JSONNode config = SimpleJSON.JSON.Parse(level.config);
+            string letters = (string)config["letters"];
+            List<string> grid = CrosswordPanel.FindWordsInMap(level.config);
+            foreach (string word in grid) Assert.True(MadeOf(word, letters), level.id + ": " + word);
+            foreach (string word in ((string)config["bonus"]).Split('|'))
+                Assert.True(MadeOf(word, letters) && !grid.Contains(word), level.id + ": bonus " + word);
+            if (level.id >= 5) Assert.Contains((string)config["special"], grid);
+            Assert.Equal(25 * ((level.id - 1) % 4 + 1), level.progress);
+        }
 
         LevelManager.sUncrossMode = true;
         Assert.Equal(3, LevelManager.mAllLevelConfigs.Count);
         LevelManager.sUncrossMode = false;
+    }
+
+    static bool MadeOf(string word, string letters)
+    {
+        foreach (char c in word)
+        {
+            int at = letters.IndexOf(c);
+            if (at < 0) return false;
+            letters = letters.Remove(at, 1);
+        }
+        return true;
     }
 
     [Fact]

@@ -23,9 +23,18 @@ public abstract class CrosswordTest : GameTest
         StartGame();
     }
 
+    // Drags from key to key by way of the keyboard's centre, so that no other key is crossed; a letter's second key is "e:2".
     protected void Play(string word)
     {
-        Do("drag " + string.Join(" ", word.ToCharArray()));
+        Vector3 keyboard = GameObject.Find("Keyboard").transform.position;
+        string centre = (int)keyboard.x + "," + (int)keyboard.y;
+        List<string> keys = new List<string>();
+        for (int i = 0; i < word.Length; i++)
+        {
+            int n = word.Substring(0, i + 1).Split(word[i]).Length - 1;
+            keys.Add(n > 1 ? word[i] + ":" + n : "" + word[i]);
+        }
+        Do("drag " + string.Join(" " + centre + " ", keys));
     }
 
     // What the keyboard was told about the last word: 1 wrong, 2 exists, 3 right.

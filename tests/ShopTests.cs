@@ -46,9 +46,6 @@ public class ShopTests : CrosswordTest
         Assert.Equal("GROWTH GIFT 1", Text("title"));
         Assert.Matches("^1D 2[23]H$", Text("lv1_time_text"));
         Assert.DoesNotContain("GROWTH GIFT 2", Player.Screen());
-
-        GiftUtil.getInstance().CheckGrowthGift(39);
-        Assert.True(gameData.GetLong("growth_gift_lv3_start_time") > 0);
     }
 }
 
