@@ -138,6 +138,7 @@ public class CompleteMain : LayerMain
     void ChangeProgressUI(Message msg)
     {
         curCoin = 0;
+        isCoinReach = false;
         m_ProgressText.gameObject.SetActive(true);
         m_Coin.SetActive(false);
         m_Bonus.SetActive(false);

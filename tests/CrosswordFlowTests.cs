@@ -19,6 +19,19 @@ public class CompleteTests : CrosswordTest
         Do("click next", "wait 2");
         Assert.Equal("Crossword", Top());
         Assert.Equal("LEVEL 5", Text("title"));
+
+        // The next chapter end, left early by next, still pays its coins, and only once.
+        foreach (string[] words in new[] { new[] { "stop", "spot", "pots" }, new[] { "heart", "heat", "rate" }, new[] { "melon", "mole", "lemon" }, new[] { "plane", "panel", "nap" } })
+        {
+            foreach (string word in words) Play(word);
+            Do("wait 4");
+            Assert.Equal("Complete", Top());
+            if (words[0] != "plane") Do("click next", "wait 2");
+        }
+        int coins = Coins();
+        Do("click next", "wait 6");
+        Assert.Equal("LEVEL 9", Text("title"));
+        Assert.Equal(coins + 30, Coins());
     }
 
     [Fact]
