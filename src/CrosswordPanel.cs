@@ -120,6 +120,7 @@ public class CrosswordPanel : MonoBehaviour
 
         // --- crazy related ---
         maxLetterWordCount = 0;
+        minLetterWordCount = 0;
 
         // --- success related ---
         correctWordSuccessive = 0;
@@ -234,6 +235,10 @@ public class CrosswordPanel : MonoBehaviour
     public void reLayout()
     {
         Layout();
+        foreach (LetterCell cell in mCells)
+        {
+            if (cell.gameObject.activeSelf) SetCellPosition(cell, cell.row, cell.col);
+        }
     }
 
     public void SetCellPosition(LetterCell cell, int row, int col)
@@ -451,6 +456,7 @@ public class CrosswordPanel : MonoBehaviour
 
     private IEnumerator StartShowCorrectWords(WordItem wordItem, string word, bool isUserInput)
     {
+        bool firstWord = firstSelectWord;
         m_CrosswordMain.OnSelectWordResult(3); // correct
         int row = wordItem.mRow;
         int col = wordItem.mCol;
@@ -497,7 +503,7 @@ public class CrosswordPanel : MonoBehaviour
 
         if (isUserInput)
         {
-            TryToShowMotivateWord(wordItem);
+            TryToShowMotivateWord(wordItem, firstWord);
         }
 
         if (mLetterCount[(int)LetterState.Visible] == mLetterTotalCount && word != mSpecialWord)
@@ -511,7 +517,7 @@ public class CrosswordPanel : MonoBehaviour
         m_CrosswordMain.OnPuzzleCompleted();
     }
 
-    private void TryToShowMotivateWord(WordItem wordItem)
+    private void TryToShowMotivateWord(WordItem wordItem, bool firstWord)
     {
         int type = -1;
         ++correctWordSuccessive;
@@ -520,7 +526,7 @@ public class CrosswordPanel : MonoBehaviour
             type = 4;
             correctWordSuccessive = 0;
         }
-        else if (firstSelectWord && wordItem.mLength > minLetterWordCount)
+        else if (firstWord && wordItem.mLength > minLetterWordCount)
         {
             type = 3;
         }

@@ -41,7 +41,7 @@ public class DailyChallengeChestsController : MonoBehaviour {
 	private const int CHESTS_OPEN_COIN_REWARD_SECOND = 50;
 	private const int CHESTS_OPEN_COIN_REWARD_THREE = 125;
     
-    private bool mCoinAnimPlaying = false;
+    private int mCoinAnimPlaying = 0;
     
     // Use this for initialization
 	void Start () {
@@ -49,7 +49,7 @@ public class DailyChallengeChestsController : MonoBehaviour {
 		int starsNum = mGameData.GetInt("daily_challenge_stars_num", 0);
 		int progress = StarsNumToProgress(starsNum);
 		m_MaskProgressBar.SetProgress(progress);
-        mCoinAnimPlaying = false;
+        mCoinAnimPlaying = 0;
 	}
 
 	
@@ -108,7 +108,7 @@ public class DailyChallengeChestsController : MonoBehaviour {
 	{
 		mGameData = GameData.GetInstance();
 		int starsNum = mGameData.GetInt("daily_challenge_stars_num", 0);
-		int progress = StarsNumToProgress(starsNum+starsAdd);
+		int progress = StarsNumToProgress(Mathf.Min(starsNum + starsAdd, CHESTS_OPEN_SCORE_THREE));
 		SetProgress(progress);
 		starsNum = (starsNum + starsAdd)% CHESTS_OPEN_SCORE_THREE;
 		
@@ -132,6 +132,7 @@ public class DailyChallengeChestsController : MonoBehaviour {
 		if (m_MaskProgressBar.m_Progress >= CHESTS_OPEN_PROGRESS_THREE)
 		{
 		    m_MaskProgressBar.SetProgress(0);
+		    fromProgress = 0;
 		}
         
         
@@ -214,14 +215,14 @@ public class DailyChallengeChestsController : MonoBehaviour {
     // 保证宝箱金币动画播放结束再跳转其他界面.
     public bool IsCoinAnimPlaying()
     {
-        return mCoinAnimPlaying; 
+        return mCoinAnimPlaying > 0;
     }
 
     private IEnumerator PlayCoinAnim(GameObject chest, int coinNum)
     {
+        mCoinAnimPlaying++;
+
         yield return new WaitForSeconds(2f);
-        
-        mCoinAnimPlaying = true;
         
         CoinUtil.PlayAwingCoinAnim(chest, m_CoinIcon, m_AwingCoinPrefab, coinNum, OnCoinReach, 3);
     }
@@ -234,7 +235,7 @@ public class DailyChallengeChestsController : MonoBehaviour {
         
         if(lastCoin)
         {
-            mCoinAnimPlaying = false;
+            mCoinAnimPlaying--;
         }
     }
 }

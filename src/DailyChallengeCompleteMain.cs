@@ -187,7 +187,7 @@ public class DailyChallengeCompleteMain : LayerMain
         SceneUtil.SetText(go, "" + coin);
     }
 
-    void Destroy()
+    void OnDestroy()
     {
         BillingManager.RemovePurchaseUpdateListener(OnPurchaseUpdate);
         ThemeManager.RemveThemeChangeListeners(OnThemeChanged);

@@ -145,7 +145,7 @@ public class DailyChallengeMain : LayerMain
         }
     }
 
-    void Destroy()
+    void OnDestroy()
     {
         BillingManager.RemovePurchaseUpdateListener(OnPurchaseUpdate);
 

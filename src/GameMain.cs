@@ -91,7 +91,7 @@ public class GameMain : LayerManager
             });
             return;
         }
-        PushLayer("Crossword", animate, Message.Obtain(20002, levelId, 0, null));
+        PushLayer("Crossword", animate, Message.Obtain(20002, levelId, entrance, null));
     }
 
     public void OnCompleteLevel(int levelId)

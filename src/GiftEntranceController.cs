@@ -20,6 +20,7 @@ public class GiftEntranceController : MonoBehaviour
     void OnDestroy()
     {
         PromotionalGift.RemovePromotionalGiftListener(OnPromotionalGiftUpdate);
+        GiftUtil.getInstance().onPromotionalGiftDialogClose -= OnPromotionalGiftDialogClose;
     }
 
     // The gift got ready, or its time runs or is up: show or hide the entrance.

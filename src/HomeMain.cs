@@ -183,14 +183,14 @@ public class HomeMain : LayerMain {
 	}
 	
 	private void OnPromotionalGiftDialogClose() {
-		if(!CheckGetLoginReward()&&!mHasShowLoginRewardDialog&&GameObject.Find("Home").activeSelf){
+		if(!CheckGetLoginReward()&&!mHasShowLoginRewardDialog&&gameObject.activeSelf){
 			mHasShowLoginRewardDialog = true;
 			SignInDialog.ShowLoginRewardDialog (m_GameMain, UpdateCoins);
 		}
 	}
 	
 	private void OnPromotionalGiftDialogNotShow() {
-		if(!CheckGetLoginReward()&&!mHasShowLoginRewardDialog&&GameObject.Find("Home").activeSelf){
+		if(!CheckGetLoginReward()&&!mHasShowLoginRewardDialog&&gameObject.activeSelf){
 			mHasShowLoginRewardDialog = true;
 			SignInDialog.ShowLoginRewardDialog (m_GameMain, UpdateCoins);
 		}

@@ -193,6 +193,7 @@ public class LayerManager : MonoBehaviour
 			}
 		}
 
+		mLayerAnimating = false;
 		throw new Exception("Can not find layer " + layer);
 	}
 
@@ -327,6 +328,12 @@ public class LayerManager : MonoBehaviour
 		
 		if (mLayerToRemoveBegin < mLayerToRemoveEnd)
 		{
+			for (int i = mLayerToRemoveBegin; i < mLayerToRemoveEnd; i++) {
+				if (mLayerStack[i].gameObject.activeSelf) {
+					mLayerStack[i].OnHide();
+					mLayerStack[i].gameObject.SetActive(false);
+				}
+			}
 			mLayerStack.RemoveRange(mLayerToRemoveBegin, mLayerToRemoveEnd - mLayerToRemoveBegin);
 			mLayerToRemoveBegin = mLayerToRemoveEnd = 0;
 		}

@@ -130,7 +130,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
     /// <summary>
     /// 原始底座高度
     /// </summary>
-    private float mLetterContainerPaddingBottom;
+    private float mLetterContainerPaddingBottom = float.NaN;
 
     /// <summary>
     /// 地面边界立方体
@@ -315,6 +315,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
         // reset
         SceneUtil.DestroyChildrenByTag(m_LetterContainer.gameObject, "DynamicAttach");
         mMap = null;
+        mMap2 = null;
         mShuffledIndices = null;
         mLetterPool.Clear();
         mTouchingLetters.Clear();
@@ -335,7 +336,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
         // 底部剩余高度
         float remainedHeight = m_LetterContainer.rect.height - m_LetterHeight * m_Rows * scale;
         // 额外加点底部填充距离，美观
-        if (mLetterContainerPaddingBottom == 0f) {
+        if (float.IsNaN(mLetterContainerPaddingBottom)) {
             mLetterContainerPaddingBottom = m_LetterContainer.offsetMin.y;
         }
         m_LetterContainer.offsetMin = new Vector2(m_LetterContainer.offsetMin.x, mLetterContainerPaddingBottom + remainedHeight / 2f);

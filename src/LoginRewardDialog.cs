@@ -89,9 +89,9 @@ public class LoginRewardDialog : Dialog
         mHasClick = true;
 
         // 去掉按钮的监听器,避免不缺点按钮以外的区域
-        m_ChestCloses[0].GetComponent<Button>().onClick = null;
-        m_ChestCloses[1].GetComponent<Button>().onClick = null;
-        m_ChestCloses[2].GetComponent<Button>().onClick = null;
+        m_ChestCloses[0].GetComponent<Button>().onClick.RemoveAllListeners();
+        m_ChestCloses[1].GetComponent<Button>().onClick.RemoveAllListeners();
+        m_ChestCloses[2].GetComponent<Button>().onClick.RemoveAllListeners();
 
         AppUtils.Upload101WithEntrance("word_login_show",string.Empty,(selectedChestIndex+1)+string.Empty);
 

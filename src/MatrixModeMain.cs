@@ -424,7 +424,7 @@ public class MatrixModeMain : LayerMain {
         case "item_time":
 			if(!mCanUseTimeProp) return;
 
-			if (isGuidePropsShowing) {
+			if (isGuidePropsShowing && SceneUtil.FindChild(m_PropTime, "free_text").activeSelf) {
                 if (GuideProps3 != null)
                 {
                     GuideProps3.Dissmiss();
@@ -458,7 +458,7 @@ public class MatrixModeMain : LayerMain {
             AppUtils.Upload101("word_daily_prop", "", "", 1);
             break;
         case "item_shuffle":
-            if (isGuidePropsShowing) {
+            if (isGuidePropsShowing && SceneUtil.FindChild(m_PropShuffle, "free_text").activeSelf) {
                 if (GuideProps2 != null)
                 {
                     GuideProps2.Dissmiss();
@@ -482,7 +482,7 @@ public class MatrixModeMain : LayerMain {
             AppUtils.Upload101("word_daily_prop", "", "", 2);
             break;
         case "item_hint":
-            if (isGuidePropsShowing) {
+            if (isGuidePropsShowing && SceneUtil.FindChild(m_PropHint, "free_text").activeSelf) {
                 if (GuideProps1 != null)
                 {
                     GuideProps1.Dissmiss();
@@ -739,7 +739,7 @@ public class MatrixModeMain : LayerMain {
 		SceneUtil.SetText(SceneUtil.FindChild(gameObject, "coin_text"), "" + coins);
 	}
 
-	private void Destroy() {
+	private void OnDestroy() {
 		BillingManager.RemovePurchaseUpdateListener(OnPurchaseUpdate);
     AdManager.RemoveADUpdateListener(OnADUpdate);
     ThemeManager.RemveThemeChangeListeners(OnThemeChanged);

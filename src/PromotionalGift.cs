@@ -385,7 +385,7 @@ public class PromotionalGift : MonoBehaviour {
     /// </summary>
 	private void OnAssetsDownloadFinish(int[] incompletes){
 		//有不完整的
-		if (incompletes.Length > 0 && tryGetConfigCount++ <= GET_CONFIG_COUNT_LIMIT) {
+		if (incompletes.Length > 0 && tryGetConfigCount++ < GET_CONFIG_COUNT_LIMIT) {
             DownloadFilesAsync(CONFIG_NAME, m_FileNames, m_Urls, (failed) => CheckAssetsAsync(CONFIG_NAME, m_FileNames, m_Md5, OnAssetsDownloadFinish));
 		} else {//没有不完整的，或已达数限
             if (incompletes.Length > 0)
@@ -427,7 +427,6 @@ public class PromotionalGift : MonoBehaviour {
 			if (string.IsNullOrEmpty(www.error)) {
 				Log("PromotionalGift：AssetBundle资源下载完成， urls= " + urls[i]);
                 // 避免了闭包内部使用index
-                int[] filesArray = rets.ToArray();
                 int filesCount = fileNames.Length;
 				//写入AssetBundle到本地 本地存储
 				WriteFileAsync(GetFilesPersistentPath(configName, fileNames[i]), data, () => 
@@ -438,7 +437,7 @@ public class PromotionalGift : MonoBehaviour {
                         Log("PromotionalGift：counter = " + counter + ", files count = " + filesCount);
                         if (counter == filesCount)
                         {
-                            onFinish(filesArray);
+                            onFinish(rets.ToArray());
                         }
                     });
                 });
@@ -587,8 +586,7 @@ public class PromotionalGift : MonoBehaviour {
     
     private static void Log(string msg)
     {
-#if PROMOTIONAL_LOG_OPEN
-		Debug.Log(msg);
-#endif
+		if (PROMOTIONAL_LOG_OPEN)
+			Debug.Log(msg);
     }
 }

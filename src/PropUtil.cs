@@ -62,7 +62,7 @@ public class PropUtil : MonoBehaviour
         PromotionalGift.AddPromotionalGiftListener(OnPromotionalGiftUpdate);
     }
     
-    private void Destroy()
+    private void OnDestroy()
     {
         PromotionalGift.RemovePromotionalGiftListener(OnPromotionalGiftUpdate);
     }
@@ -253,6 +253,12 @@ public class PropUtil : MonoBehaviour
     {
         while (mDiscountTime >= 0)
         {
+            if (CheckHintHalfPriceRunning)
+            {
+                // the activity's price and timer take over; the discount's countdown starts again when it ends
+                ChangeDiscounTimeTextRunning = false;
+                yield break;
+            }
             if (mDiscountTime == 0)
             {
                 SetHintTimerActive(false);

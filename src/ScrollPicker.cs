@@ -191,6 +191,7 @@ public class ScrollPicker : ScrollRect
         if (childContainer == null)
         {
             Debug.Log("DistFromChildToCenterOfViewPort, child is null, index = " + index);
+            return float.MaxValue;
         }
         var childPositionInViewportSpace = viewport.InverseTransformPoint(childContainer.transform.position);
         return Mathf.Abs(viewportCenterX - childPositionInViewportSpace.x);
@@ -238,7 +239,7 @@ public class ScrollPicker : ScrollRect
                 index = mFocusedIndex;
             }
         }
-        ScrollToItem(GetNextIndex());
+        ScrollToItem(index);
     }
 
     private int GetNextIndex()

@@ -94,11 +94,12 @@ public class ThemeManager : MonoBehaviour {
 	{
 		get
 		{
-			AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");    
-
-			AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");  
-			string path = jo.Call<AndroidJavaObject>("getFilesDir").Call<string>("getPath");  
-			return path;  
+			using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+			using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
+			using (AndroidJavaObject dir = jo.Call<AndroidJavaObject>("getFilesDir"))
+			{
+				return dir.Call<string>("getPath");
+			}
 		}
 	}
 

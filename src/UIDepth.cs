@@ -30,7 +30,7 @@ public class UIDepth : MonoBehaviour
 		}
 		else
 		{
-			SetRenderOrder(base.transform, rootOrder - this.rootOrder);
+			SetRenderOrder(base.transform, rootOrder - Mathf.Max(0, this.rootOrder));
 		}
 		this.rootOrder = rootOrder;
 	}
@@ -44,7 +44,11 @@ public class UIDepth : MonoBehaviour
 		}
 		for (int i = 0; i < t.childCount; i++)
 		{
-			SetRenderOrder(t.GetChild(i), rootOrderDelta);
+			UIDepth depth = t.GetChild(i).GetComponent<UIDepth>();
+			if (depth == null || depth.isUI)
+			{
+				SetRenderOrder(t.GetChild(i), rootOrderDelta);
+			}
 		}
 	}
 

@@ -192,6 +192,29 @@ public class CrosswordRuleTests : CrosswordTest
     }
 
     [Fact]
+    public void OnlyAFirstWordLongerThanTheShortestIsPraised()
+    {
+        StartAtLevel(2);
+        Do("click play_", "wait 2");
+        Play("star");
+        Do("wait 0.5");
+        Assert.Equal("GREAT", Text("reward_word"));
+        Do("wait 2");
+        Play("tar");
+        Do("wait 0.5");
+        Assert.DoesNotContain("reward_word:", Player.Screen());
+    }
+
+    [Fact]
+    public void APushOfAnUnknownLayerLeavesTheOthersWorking()
+    {
+        StartAtLevel(0);
+        Assert.Throws<System.Exception>(() => mGameMain.PushLayer("NoSuchLayer"));
+        Do("click play_", "wait 2");
+        Assert.Equal("Crossword", Top());
+    }
+
+    [Fact]
     public void AOneLetterWordIsWrong()
     {
         StartAtLevel(0);
@@ -229,7 +252,7 @@ public class HintPriceTests : CrosswordTest
 
         GameData gameData = GameData.GetInstance();
         gameData.SetBool("has_discount", true);
-        gameData.SetString("discount_end_time", System.DateTime.Now.AddMinutes(-10).ToString());
+        gameData.SetString("discount_end_time", System.DateTime.Now.AddSeconds(25 - 3600).ToString());
         Do("click menu", "click home", "click play_", "wait 2");
         Assert.Equal("25", Text("hint_price_text"));
         Do("click hint", "wait 1");
@@ -241,5 +264,10 @@ public class HintPriceTests : CrosswordTest
         Assert.Equal("30", Text("hint_price_text"));
         Do("click hint", "wait 1");
         Assert.Equal(245, Coins());
+        // The login discount's time runs out during the activity: the activity's price stays.
+        Do("wait 25");
+        Assert.Equal("30", Text("hint_price_text"));
+        Do("click hint", "wait 1");
+        Assert.Equal(215, Coins());
     }
 }

@@ -253,6 +253,26 @@ public class DailyResultTests : DailyChallengeTest
 public class LetterMatrixRuleTests : DailyChallengeTest
 {
     [Fact]
+    public void AShuffleWorksOnALargerMatrixThanTheLastGame()
+    {
+        StartAfterGuides();
+        GameData gameData = GameData.GetInstance();
+        gameData.SetIntInArray("daily_challenge_day_hashes", 1, 2);
+        gameData.SetIntInArray("daily_challenge_day_hashes", 2, Today);
+        OpenToday();
+        Assert.Equal(6, Matrix.m_Rows);
+        Do("click item_shuffle", "wait 2");
+
+        gameData.SetIntInArray("daily_challenge_day_hashes", 1, Today);
+        gameData.SetIntInArray("daily_challenge_day_hashes", 2, 3);
+        Do("wait 200", "click try_again", "wait 5", "click btn_positive", "wait 1");
+        Assert.Equal(7, Matrix.m_Rows);
+        string before = Player.Screen();
+        Do("click item_shuffle", "wait 2");
+        Assert.NotEqual(before, Player.Screen());
+    }
+
+    [Fact]
     public void OnlyWordsOfTheListAreAcceptedAndAHintMarksOne()
     {
         StartAfterGuides();

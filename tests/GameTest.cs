@@ -88,8 +88,11 @@ public abstract class GameTest : IDisposable
         return mGameMain.GetCurrentLayer().name;
     }
 
+    // What the game left running on other threads ends in a handler that goes with a second reset, not in the next test.
     public virtual void Dispose()
     {
+        PlayerLoop.Reset();
+        System.Threading.Thread.Sleep(150);
         PlayerLoop.Reset();
     }
 }

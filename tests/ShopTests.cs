@@ -93,6 +93,22 @@ public class GiftOfferTests : CrosswordTest
     }
 
     [Fact]
+    public void TheOfferClosedInACrosswordAfterHomeHadOpenedItLeavesTheCrosswordOn()
+    {
+        StartAtLevel(7);
+        GameData gameData = GameData.GetInstance();
+        gameData.SetString("last_promotional_gift_last_buy_name", string.Empty);
+        Assert.True(WaitFor(PromotionalGift.IsReady));
+        Do("click play_", "wait 2");
+        LevelManager.sLevelFinished = 8;
+        Do("click menu", "click home", "wait 1");
+        Assert.Equal("gift_dialog", Top());
+        gameData.SetString("last_sign_in_reward_time", "2000-01-01");
+        Do("back", "wait 1", "click play_", "wait 2", "click gift_entrance(Clone)", "click btn_close", "wait 1");
+        Assert.Equal("Crossword", Top());
+    }
+
+    [Fact]
     public void AWrongMd5OrAFailedDownloadLeavesTheOfferHidden()
     {
         string cdn = WWW.cdnFolder;

@@ -61,7 +61,7 @@ public static class Player
                 if (words.Length < 2) return "type <name> <text>";
                 GameObject field = FindOnScreen(words[1], typeof(InputField));
                 if (field == null) return "no input field " + words[1] + " on the screen";
-                field.GetComponent<InputField>().text = line.Substring(line.IndexOf(words[1]) + words[1].Length).Trim();
+                field.GetComponent<InputField>().text = line.Substring(line.IndexOf(words[1], words[0].Length) + words[1].Length).Trim();
                 return null;
             case "back":
                 Input.PressKey(KeyCode.Escape);
@@ -209,7 +209,7 @@ public static class Player
     {
         int nth;
         int colon = name.LastIndexOf(':');
-        if (colon > 0 && int.TryParse(name.Substring(colon + 1), out nth))
+        if (colon > 0 && int.TryParse(name.Substring(colon + 1), out nth) && nth > 0)
         {
             name = name.Substring(0, colon);
             return nth;
