@@ -219,7 +219,7 @@ public class CrosswordMain : LayerMain {
 
         Vector3 origin = cameraTransform.InverseTransformPoint(terminus);
         origin.y += 1;
-        GameObject awingCoinIns = (GameObject)(GameObject.Instantiate(m_AwingCoin, origin, m_AwingCoin.transform.rotation));
+        GameObject awingCoinIns = GameObject.Instantiate(m_AwingCoin, origin, m_AwingCoin.transform.rotation);
 
         AwingCoinController awingCoinController = awingCoinIns.GetComponent<AwingCoinController>();
         awingCoinController.setoOrigin(awingCoinIns.transform);
@@ -251,7 +251,7 @@ public class CrosswordMain : LayerMain {
             hasAwingCoin = true;
             Vector3 origin = cameraTransform.InverseTransformPoint(position[r]);
             origin.y += 1;
-            GameObject awingCoinIns = (GameObject)(GameObject.Instantiate(m_AwingCoin, origin, m_AwingCoin.transform.rotation));
+            GameObject awingCoinIns = GameObject.Instantiate(m_AwingCoin, origin, m_AwingCoin.transform.rotation);
 
             AwingCoinController awingCoinController = awingCoinIns.GetComponent<AwingCoinController>();
             awingCoinController.setoOrigin(awingCoinIns.transform);
@@ -859,7 +859,7 @@ public class CrosswordMain : LayerMain {
         }
 
         if(mAwingChest == null) {
-            mAwingChest = UnityEngine.Object.Instantiate(m_AwingChestPrefab, this.gameObject.transform) as GameObject;
+            mAwingChest = UnityEngine.Object.Instantiate(m_AwingChestPrefab, this.gameObject.transform);
 			SceneUtil.AttachNguiButton(mAwingChest, OnClick, false);
         }
         gameData.SetBool("level_awing_chest_show_first", true);

@@ -278,7 +278,7 @@ public class CrosswordPanel : MonoBehaviour
                 char ch = map[i][j];
                 if (ch != SPACE)
                 {
-                    GameObject go = Instantiate(m_LetterCellPrefab, trans) as GameObject;
+                    GameObject go = Instantiate(m_LetterCellPrefab, trans);
                     LetterCell cell = go.GetComponent<LetterCell>();
                     cell.mLetterImages = mLetterImages;
                     mCells.Add(cell);
@@ -300,7 +300,7 @@ public class CrosswordPanel : MonoBehaviour
                 {
                     if (editorMode)
                     {
-                        GameObject go = Instantiate(m_LetterCellPrefab, trans) as GameObject;
+                        GameObject go = Instantiate(m_LetterCellPrefab, trans);
                         LetterCell cell = go.GetComponent<LetterCell>();
                         mCells.Add(cell);
                         cell.letter = ' ';
@@ -581,7 +581,7 @@ public class CrosswordPanel : MonoBehaviour
                     }
                     cell.letterState = LetterState.Hint;
 
-                    GameObject go = Instantiate(m_HintAnimPrefab, transform) as GameObject;
+                    GameObject go = Instantiate(m_HintAnimPrefab, transform);
                     go.transform.localPosition = (cell.transform as RectTransform).anchoredPosition;
                     StartCoroutine(DestroyHintPrefab(go));
 

@@ -134,13 +134,13 @@ public class Keyboard : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDrag
         Transform trans = transform;
         for (int i = 0; i < mLetterCount; i++)
         {
-            GameObject go = Instantiate(m_LetterKeyPrefab, trans) as GameObject;
+            GameObject go = Instantiate(m_LetterKeyPrefab, trans);
             LetterKey key = go.GetComponent<LetterKey>();
             key.mLetterImages = sprites;
             key.letter = letters[i];
             mLetterKeys.Add(key);
 
-            go = Instantiate(m_CurrentWordLetterPrefab, m_CurrentWord.transform) as GameObject;
+            go = Instantiate(m_CurrentWordLetterPrefab, m_CurrentWord.transform);
             key = go.GetComponent<LetterKey>();
             key.mLetterImages = curSprites;
             key.letter = letters[i];

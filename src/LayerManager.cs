@@ -434,7 +434,7 @@ public class LayerManager : MonoBehaviour
 	 */
 	public LayerMain AddLayer(GameObject prefab)
 	{ 
-		GameObject go = UnityEngine.Object.Instantiate(prefab, m_Container) as GameObject;
+		GameObject go = UnityEngine.Object.Instantiate(prefab, m_Container);
 		
 		// delete (Clone) at the tail of name
 		if (go.name.EndsWith("(Clone)")) {

@@ -910,7 +910,7 @@ public class MatrixModeMain : LayerMain {
     void ShowAwingChest() {
         if (mAwingChest == null)
         {
-            mAwingChest = Instantiate(m_AwingChestPrefab, gameObject.transform) as GameObject;
+            mAwingChest = Instantiate(m_AwingChestPrefab, gameObject.transform);
             SceneUtil.AttachNguiButton(mAwingChest, OnClick, false);
         }
 

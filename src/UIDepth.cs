@@ -23,24 +23,24 @@ public class UIDepth : MonoBehaviour
 			Canvas canvas = GetComponent<Canvas>();
 			if (canvas == null)
 			{
-				canvas = base.gameObject.AddComponent<Canvas>();
+				canvas = gameObject.AddComponent<Canvas>();
 			}
 			canvas.overrideSorting = true;
 			canvas.sortingOrder = order + rootOrder;
 		}
 		else
 		{
-			SetRenderOrder(base.transform, rootOrder - Mathf.Max(0, this.rootOrder));
+			SetRenderOrder(transform, rootOrder - Mathf.Max(0, this.rootOrder));
 		}
 		this.rootOrder = rootOrder;
 	}
 
 	private static void SetRenderOrder(Transform t, int rootOrderDelta)
 	{
-		Renderer component = t.GetComponent<Renderer>();
-		if (component != null)
+		Renderer renderer = t.GetComponent<Renderer>();
+		if (renderer != null)
 		{
-			component.sortingOrder += rootOrderDelta;
+			renderer.sortingOrder += rootOrderDelta;
 		}
 		for (int i = 0; i < t.childCount; i++)
 		{
@@ -54,10 +54,10 @@ public class UIDepth : MonoBehaviour
 
 	public static void ApplySortingOrderInViewTree(Transform t, int rootOrder)
 	{
-		UIDepth component = t.GetComponent<UIDepth>();
-		if (component != null)
+		UIDepth depth = t.GetComponent<UIDepth>();
+		if (depth != null)
 		{
-			component.SetOrder(rootOrder);
+			depth.SetOrder(rootOrder);
 		}
 		for (int i = 0; i < t.childCount; i++)
 		{
