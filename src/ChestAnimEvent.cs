@@ -16,11 +16,11 @@ public class ChestAnimEvent : MonoBehaviour {
 	public void AfterChestOpen () {
 		RewardBean bean = LuckyConfig.mRewardBean;
 		switch (bean.mKind) {
-		case 0:
+		case RewardBean.KIND_COIN:
 			m_RewardCoin.SetActive(true);
 			SceneUtil.SetText(SceneUtil.FindChild(m_RewardCoin, "get_coin"), bean.mCoinCount + "");
 			break;
-		case 1:
+		case RewardBean.KIND_DISCOUNT:
 			m_RewardDiscount.SetActive(true);
 			break;
 		}

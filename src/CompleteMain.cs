@@ -66,7 +66,7 @@ public class CompleteMain : LayerMain
                 break;
             case "bonus":
                 int curLevel = LevelManager.sLevelFinished;
-                m_GameMain.m_AdManager.WatchVideo(3, curLevel, null);
+                m_GameMain.m_AdManager.WatchVideo(AdManager.ENTRANCE_COMPLETE, curLevel, null);
             break;
         }
     }
@@ -111,7 +111,7 @@ public class CompleteMain : LayerMain
         {
             if (curLevel == themeItem.unlockLevel)
             {
-                gameData.SetInt("gd_theme_state_" + themeItem.id, 104);
+                gameData.SetInt("gd_theme_state_" + themeItem.id, ThemeItem.STATE_NEW_UNLOCK);
                 AppUtils.Upload101WithTab("word_themes_unlock", string.Empty, themeItem.id);
             }
         }

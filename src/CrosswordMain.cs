@@ -410,7 +410,7 @@ public class CrosswordMain : LayerMain {
             case "extra_words":
                 {
                     PushLayer("ExtraWords");
-                    Message msg = Message.Obtain(20005, 0, 0, this.mSelectedExtraWords);
+                    Message msg = Message.Obtain(MsgName.DIALOG_EXTRA_WORDS, 0, 0, this.mSelectedExtraWords);
                     m_GameMain.DispatchMessage("ExtraWords", msg);
                 }
                 break;
@@ -518,7 +518,7 @@ public class CrosswordMain : LayerMain {
             return false;
         }
 
-        if(add > 1000000 || mCoins + add > 1000000) {
+        if(add > KeyDef.GD_MAX_COINS || mCoins + add > KeyDef.GD_MAX_COINS) {
             return false;
         }
 
@@ -562,7 +562,7 @@ public class CrosswordMain : LayerMain {
             UpdateCoins();
         }
 
-        if(skuIndex == -1) {
+        if(skuIndex == BillingManager.PROMOTIONAL_GIFT_INDEX) {
             GiftEntranceController giftEntrance = m_GiftEntrance.GetComponent<GiftEntranceController>();
             if(giftEntrance != null) {
                 giftEntrance.HidePromotionalGiftDialog();
@@ -580,7 +580,7 @@ public class CrosswordMain : LayerMain {
     void OnADUpdate(int rewardVideoState, int bannerState, int bannerSize) {
         if(rewardVideoState == AdManager.REWARD_VIDEO_STATE_FINISH) {
             switch (AdManager.videoEntrance) {
-                case 1: {
+                case AdManager.ENTRANCE_SHOP: {
                         UpdateCoins();
                     }
                     break;
@@ -606,7 +606,7 @@ public class CrosswordMain : LayerMain {
     }
 
     private void ShowGuideNewPlayer() {
-        if(mCurrentLevelId == 1 && !PlayerGuide.HasNewPlayerGuideShown()) {
+        if(mCurrentLevelId == PlayerGuide.GUIDE_NEW_PLAYER_LEVEL && !PlayerGuide.HasNewPlayerGuideShown()) {
             string layerName = "GuideNewPlayer";
             if(!m_GameMain.IsLayerAttached(layerName)) {
                 PlayerGuide.ShowGuideDialog(layerName, m_GameMain);
@@ -617,7 +617,7 @@ public class CrosswordMain : LayerMain {
     }
 
     private void ShowGuideProps() {
-        if (mCurrentLevelId == 3 && !PlayerGuide.HasPropsGuideShown())
+        if (mCurrentLevelId == PlayerGuide.GUIDE_PROPS_LEVEL && !PlayerGuide.HasPropsGuideShown())
         {
             string layerName = "GuideProps";
             if (!m_GameMain.IsLayerAttached(layerName))
@@ -646,7 +646,7 @@ public class CrosswordMain : LayerMain {
 
     private void ShowGuideSpecialWord()
     {
-        if (mCurrentLevelId == 10 && !PlayerGuide.HasSpecialWordGuideShown())
+        if (mCurrentLevelId == PlayerGuide.GUIDE_SPECIAL_WORD_LEVEL && !PlayerGuide.HasSpecialWordGuideShown())
         {
             string layerName = "GuideSpecialWord";
             if (!m_GameMain.IsLayerAttached(layerName))
@@ -698,7 +698,7 @@ public class CrosswordMain : LayerMain {
         }
     }
     private void ShowGuideDailyChallengeUnlock() {
-        if(hasGuideDailyChallenge() || mCurrentLevelId - 1 < 10) {
+        if(hasGuideDailyChallenge() || mCurrentLevelId - 1 < KeyDef.GD_DAILY_CHALLENGE_MIN_LEVEL) {
             return;
         } else {
             GameData gameData = GameData.GetInstance();
@@ -728,7 +728,7 @@ public class CrosswordMain : LayerMain {
     private void ShowGuideThemeUnlock() {
         GameData gameData = GameData.GetInstance();
 
-        if (!gameData.GetBool("guide_theme_unlock_1") && mCurrentLevelId >= 5)
+        if (!gameData.GetBool("guide_theme_unlock_1") && mCurrentLevelId >= KeyDef.GD_THEME_MIN_LEVEL_1)
         {
             Dialog dialog = GeneralDialog.ShowGeneralDialog("GuideThemeUnlock", m_GameMain);
             dialog.gameObject.GetComponent<TagData>().data = 1;
@@ -739,7 +739,7 @@ public class CrosswordMain : LayerMain {
             this.m_MenuRedDot.SetActive(true);
         }
 
-        if (!gameData.GetBool("guide_theme_unlock_2") && mCurrentLevelId >= 8)
+        if (!gameData.GetBool("guide_theme_unlock_2") && mCurrentLevelId >= KeyDef.GD_THEME_MIN_LEVEL_2)
         {
             Dialog dialog = GeneralDialog.ShowGeneralDialog("GuideThemeUnlock", m_GameMain);
             dialog.gameObject.GetComponent<TagData>().data = 2;
@@ -758,13 +758,13 @@ public class CrosswordMain : LayerMain {
                     dialog.Dissmiss();
                     GameData gameData = GameData.GetInstance();
                     for(int i = 0; i < ThemeManager.mAllThemeItems.Count; i++) {
-                        if(gameData.GetInt("gd_theme_state_" + i) == 103) {
-                            gameData.SetInt("gd_theme_state_" + i, 101);
+                        if(gameData.GetInt("gd_theme_state_" + i) == ThemeItem.STATE_SELECTED) {
+                            gameData.SetInt("gd_theme_state_" + i, ThemeItem.STATE_OWN);
                         }
                     }
                     int themeId = dialog.gameObject.GetComponent<TagData>().data;
                     gameData.SetInt("selected_theme_id", themeId);
-                    gameData.SetInt("gd_theme_state_" + themeId, 103);
+                    gameData.SetInt("gd_theme_state_" + themeId, ThemeItem.STATE_SELECTED);
                     ThemeManager.ChangeTheme(themeId);
                 }
                 break;
@@ -809,7 +809,7 @@ public class CrosswordMain : LayerMain {
         PropUtil.getInstance().SetHintPriceCoinTextColor(coins, m_Hint);
 
         for(int i = 0; i < ThemeManager.mAllThemeItems.Count; i++) {
-            if(gameData.GetInt("gd_theme_state_" + i) == 104) {
+            if(gameData.GetInt("gd_theme_state_" + i) == ThemeItem.STATE_NEW_UNLOCK) {
                 m_MenuRedDot.SetActive(true);
                 break;
             } else {
@@ -950,7 +950,7 @@ public class CrosswordMain : LayerMain {
 				return;
 			}
 			SimpleJSON.JSONObject obj = SimpleJSON.JSON.Parse(msg.extra).AsObject;
-			SimpleJSON.JSONObject AnounceAtom = obj["354"].AsObject;
+			SimpleJSON.JSONObject AnounceAtom = obj[ThemeManager.MODULE_ID].AsObject;
 			int num = AnounceAtom["updateversion"].AsInt;
 			Debug.Log("theme version" + num);
 			int iCurrent = GameData.GetInstance().GetInt("theme_current_version", 0);

@@ -395,7 +395,7 @@ public class CrosswordPanel : MonoBehaviour
     {
         if (word.Length <= 1)
         {
-            m_CrosswordMain.OnSelectWordResult(1);
+            m_CrosswordMain.OnSelectWordResult(LetterKey.SELECT_RESULT_WRONG);
             return;
         }
 
@@ -406,7 +406,7 @@ public class CrosswordPanel : MonoBehaviour
             {
                 if (word == mExtraWords[i])
                 {
-                    m_CrosswordMain.OnSelectWordResult(3); // correct
+                    m_CrosswordMain.OnSelectWordResult(LetterKey.SELECT_RESULT_RIGHT); // correct
                     m_CrosswordMain.OnExtraWord(word);
                     return;
                 }
@@ -418,7 +418,7 @@ public class CrosswordPanel : MonoBehaviour
         if (wordItem == null)
         {
             correctWordSuccessive = 0;
-            m_CrosswordMain.OnSelectWordResult(1); // does not exist
+            m_CrosswordMain.OnSelectWordResult(LetterKey.SELECT_RESULT_WRONG); // does not exist
         }
         else
         {
@@ -441,7 +441,7 @@ public class CrosswordPanel : MonoBehaviour
                     col += CrosswordPanel.DC[wordItem.mDirection];
                 }
 
-                m_CrosswordMain.OnSelectWordResult(2); // exists
+                m_CrosswordMain.OnSelectWordResult(LetterKey.SELECT_RESULT_EXIST); // exists
             }
             else
             {
@@ -457,7 +457,7 @@ public class CrosswordPanel : MonoBehaviour
     private IEnumerator StartShowCorrectWords(WordItem wordItem, string word, bool isUserInput)
     {
         bool firstWord = firstSelectWord;
-        m_CrosswordMain.OnSelectWordResult(3); // correct
+        m_CrosswordMain.OnSelectWordResult(LetterKey.SELECT_RESULT_RIGHT); // correct
         int row = wordItem.mRow;
         int col = wordItem.mCol;
         Vector3[] position = new Vector3[50];
@@ -523,25 +523,25 @@ public class CrosswordPanel : MonoBehaviour
         ++correctWordSuccessive;
         if (correctWordSuccessive == 5)
         {
-            type = 4;
+            type = CrosswordMain.REWARD_WORD_TYPE_FINISH_FIVE_WORD;
             correctWordSuccessive = 0;
         }
         else if (firstWord && wordItem.mLength > minLetterWordCount)
         {
-            type = 3;
+            type = CrosswordMain.REWARD_WORD_TYPE_FIRST_WORD;
         }
         else if (isSpecialWord)
         {
-            type = 2;
+            type = CrosswordMain.REWARD_WORD_TYPE_SPECIAL_WORD;
             isSpecialWord = false;
         }
         else if (wordItem.mLength == maxLetterWordCount && maxLetterWordCount > minLetterWordCount)
         {
-            type = 1;
+            type = CrosswordMain.REWARD_WORD_TYPE_LETTER_MAX;
         }
         else if (mLetterCount[(int)LetterState.Visible] == mLetterTotalCount)
         {
-            type = 0;
+            type = CrosswordMain.REWARD_WORD_TYPE_LAST_WORD;
         }
         m_CrosswordMain.ShowMotivateWord(type);
         isSpecialWord = false;

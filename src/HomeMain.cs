@@ -50,7 +50,7 @@ public class HomeMain : LayerMain {
 		case "daily_challenge_":
 		{
 			int NextLevel = LevelManager.sLevelFinished;
-			if(NextLevel >= 10)
+			if(NextLevel >= KeyDef.GD_DAILY_CHALLENGE_MIN_LEVEL)
 			{
 				PushLayer("DailyChallenge");
 				AppUtils.Upload101("word_daily_enter", string.Empty, string.Empty, 1, true);
@@ -76,7 +76,7 @@ public class HomeMain : LayerMain {
 			{
 				if (AdManager.canShowQuitGameFullScreen())
 				{
-					AdManager.ShowFullScreenAd(7797);
+					AdManager.ShowFullScreenAd(AdManager.FULL_SCREEN_QUIT_GAME);
 				}
 				else
 				{
@@ -121,7 +121,7 @@ public class HomeMain : LayerMain {
 		m_GiftEntrance.GetComponent<GiftEntranceController>().AddPromotionalDialogCloseListener(OnPromotionalGiftDialogClose);
 		m_GiftEntrance.GetComponent<GiftEntranceController>().AddOnNotNeedShowPromotionalGiftDialogListener(OnPromotionalGiftDialogNotShow);
 		int level = LevelManager.sLevelFinished;
-		SceneUtil.FindChild(gameObject, "unlock").SetActive(level < 10);
+		SceneUtil.FindChild(gameObject, "unlock").SetActive(level < KeyDef.GD_DAILY_CHALLENGE_MIN_LEVEL);
 	}
 	
 	private void OnADUpdate(int rewardVideoState, int bannerState, int bannerSize)
@@ -160,7 +160,7 @@ public class HomeMain : LayerMain {
 		if (buyByUser && addCoin > 0) {
 			UpdateCoins();
 		}
-		if (shopIndex == -1) {
+		if (shopIndex == BillingManager.PROMOTIONAL_GIFT_INDEX) {
 			GiftEntranceController giftEntranceController = m_GiftEntrance.GetComponent<GiftEntranceController>();
 			if (giftEntranceController != null) {
 				giftEntranceController.HidePromotionalGiftDialog();

@@ -341,15 +341,15 @@ public class Keyboard : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDrag
         }
         switch (selectResult)
         {
-            case 1:
+            case LetterKey.SELECT_RESULT_WRONG:
                 GameMain.PlaySound("spell_error");
                 break;
 
-            case 3:
+            case LetterKey.SELECT_RESULT_RIGHT:
                 GameMain.PlaySound("spell_correct");
                 break;
 
-            case 2:
+            case LetterKey.SELECT_RESULT_EXIST:
                 GameMain.PlaySound("spell_word_exist");
                 break;
         }

@@ -661,7 +661,7 @@ public class MatrixModeMain : LayerMain {
 		SceneUtil.SetText(SceneUtil.FindChild(gameObject, "coin_text"), "" + coins);
         for (int i = 0; i < ThemeManager.mAllThemeItems.Count; i++)
         {
-            if (gameData.GetInt("gd_theme_state_" + i) == 104)
+            if (gameData.GetInt("gd_theme_state_" + i) == ThemeItem.STATE_NEW_UNLOCK)
             {
                 m_MenuRedDot.SetActive(true);
                 break;

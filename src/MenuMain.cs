@@ -11,14 +11,14 @@ public class MenuMain : Dialog
     public override void OnShow()
     {
         int levelFinished = LevelManager.sLevelFinished;
-        dailyIcon.SetActive(levelFinished >= 10);
-        dailyIconUnlock.SetActive(levelFinished < 10);
+        dailyIcon.SetActive(levelFinished >= KeyDef.GD_DAILY_CHALLENGE_MIN_LEVEL);
+        dailyIconUnlock.SetActive(levelFinished < KeyDef.GD_DAILY_CHALLENGE_MIN_LEVEL);
 
         GameData gameData = GameData.GetInstance();
 
         for (int i = 0; i < ThemeManager.mAllThemeItems.Count; i++)
         {
-            if (gameData.GetInt("gd_theme_state_" + i) == 104)
+            if (gameData.GetInt("gd_theme_state_" + i) == ThemeItem.STATE_NEW_UNLOCK)
             {
                 m_MenuRedDot.SetActive(true);
                 break;

@@ -51,7 +51,7 @@ public class SettingsMain : Dialog
                 break;
             case "challenge":
                 int levelFinished = LevelManager.sLevelFinished;
-                if (levelFinished < 10)
+                if (levelFinished < KeyDef.GD_DAILY_CHALLENGE_MIN_LEVEL)
                 {
                     return;
                 }

@@ -221,7 +221,7 @@ public class ShopMain : Dialog
 		{
 			var gameData = GameData.GetInstance();
 			int currentLevel = gameData.GetInt("playing_level_id");
-			m_GameMain.m_AdManager.showWatchVideoDialog(1, currentLevel);
+			m_GameMain.m_AdManager.showWatchVideoDialog(AdManager.ENTRANCE_SHOP, currentLevel);
 			mShouldShowRewardVideoDialog = false;
 		}
 	}
@@ -239,7 +239,7 @@ public class ShopMain : Dialog
             ButtonRemovedAds.SetActive(false);
         }
 
-        if (skuIndex == -1)
+        if (skuIndex == BillingManager.PROMOTIONAL_GIFT_INDEX)
         {
             Destroy(mPromotionalGiftItem);
             Invoke("CheckGiftContent", 1);
