@@ -73,9 +73,9 @@ public class ChallengeCalendar : MonoBehaviour {
 		mTodayHash = DayHash(mCurrentDate.Year, mCurrentDate.Month, mCurrentDate.Day);
 		mScreenWidth = (transform as RectTransform).rect.width;
 
-		GameObject calender = mShowingCalendar2 ? m_Calendar2 : m_Calendar1;
+		GameObject calendar = mShowingCalendar2 ? m_Calendar2 : m_Calendar1;
 
-		SetMonth(mCurrentDate, 0, calender);	
+		SetMonth(mCurrentDate, 0, calendar);	
 		
 		GameData gameData = GameData.GetInstance();
 		mFirstMonthHash = gameData.GetInt("first_chllenge_month_hash");
@@ -117,14 +117,14 @@ public class ChallengeCalendar : MonoBehaviour {
 	    }
 	}
 
-    private void SetMonth(DateTime date, int deltaMonths, GameObject calenderObj) {
+    private void SetMonth(DateTime date, int deltaMonths, GameObject calendarObj) {
     	date = date.AddMonths(deltaMonths);
     	
     	date = date.AddDays(1 - date.Day);
 		
 		mTodayHash = DayHash(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
 		
-		Transform daysTransform = SceneUtil.FindChildTransform(calenderObj.transform, "days");
+		Transform daysTransform = SceneUtil.FindChildTransform(calendarObj.transform, "days");
 		int spacing = m_SpacingY5;
 
         // Add
@@ -350,10 +350,10 @@ public class ChallengeCalendar : MonoBehaviour {
 		    }
         }
 		
-		GameObject calender = mShowingCalendar2 ? m_Calendar2 : m_Calendar1;
-		Transform daysTransform = SceneUtil.FindChildTransform(calender.transform, "days");
+		GameObject calendar = mShowingCalendar2 ? m_Calendar2 : m_Calendar1;
+		Transform daysTransform = SceneUtil.FindChildTransform(calendar.transform, "days");
 		for (int i = 0; i < MAX_DAYS; ++i) {
-			Transform item = daysTransform.transform.GetChild(i);
+			Transform item = daysTransform.GetChild(i);
 			if (!item.GetChild(0).gameObject.activeSelf) {
 				continue;
 			}

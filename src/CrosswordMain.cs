@@ -942,23 +942,21 @@ public class CrosswordMain : LayerMain {
     
 	public void HandleStoreResult(string jsonStr){
 		Message msg = Message.Obtain(jsonStr);
-		int iWhat = msg.what;
-		switch(iWhat){
+		switch(msg.what){
 		case 4502:
-			string fail = msg.extra;
-			if(fail == "fail"){
+			if(msg.extra == "fail"){
 				return;
 			}
 			SimpleJSON.JSONObject obj = SimpleJSON.JSON.Parse(msg.extra).AsObject;
-			SimpleJSON.JSONObject AnounceAtom = obj[ThemeManager.MODULE_ID].AsObject;
-			int num = AnounceAtom["updateversion"].AsInt;
-			Debug.Log("theme version" + num);
-			int iCurrent = GameData.GetInstance().GetInt("theme_current_version", 0);
-			if(num > iCurrent){
+			SimpleJSON.JSONObject themeModule = obj[ThemeManager.MODULE_ID].AsObject;
+			int version = themeModule["updateversion"].AsInt;
+			Debug.Log("theme version" + version);
+			int currentVersion = GameData.GetInstance().GetInt("theme_current_version", 0);
+			if(version > currentVersion){
                 GameData.GetInstance().SetBool("guide_theme_unlock_red_dot", true);
                 m_MenuRedDot.SetActive(true);
             }
-            GameData.GetInstance().SetInt("theme_current_version",num);
+            GameData.GetInstance().SetInt("theme_current_version",version);
 
 			GameData.GetInstance().SetString("theme_data",obj.ToString());
 

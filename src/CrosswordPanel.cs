@@ -249,7 +249,7 @@ public class CrosswordPanel : MonoBehaviour
         cell.gameObject.SetActive(true);
     }
 
-    public void SetPuzzle(JSONNode json, bool editorMode, Sprite[] mLetterImages, bool showSpecialWordCoin)
+    public void SetPuzzle(JSONNode json, bool editorMode, Sprite[] letterImages, bool showSpecialWordCoin)
     {
         Reset();
         mEditorMode = editorMode;
@@ -280,7 +280,7 @@ public class CrosswordPanel : MonoBehaviour
                 {
                     GameObject go = Instantiate(m_LetterCellPrefab, trans);
                     LetterCell cell = go.GetComponent<LetterCell>();
-                    cell.mLetterImages = mLetterImages;
+                    cell.mLetterImages = letterImages;
                     mCells.Add(cell);
                     mCellMap[i, j] = cell;
                     cell.letter = ch;
@@ -328,7 +328,7 @@ public class CrosswordPanel : MonoBehaviour
         Layout();
     }
 
-    private static string FindWord(string[] map, int mRows, int mCols, int row, int col, int dir)
+    private static string FindWord(string[] map, int rows, int cols, int row, int col, int dir)
     {
         int tRow = row - DR[dir];
         int tCol = col - DC[dir];
@@ -339,7 +339,7 @@ public class CrosswordPanel : MonoBehaviour
         string word = string.Empty;
         tRow = row;
         tCol = col;
-        while (tRow < mRows && tCol < mCols)
+        while (tRow < rows && tCol < cols)
         {
             char ch = map[tRow][tCol];
             if (ch == SPACE) break;
@@ -558,15 +558,15 @@ public class CrosswordPanel : MonoBehaviour
         GameMain.PlaySound("hint_success");
 
         int index = Random.Range(0, mWords.Count);
-        bool flag = false;
-        for (int i = 0; i < 2 && !flag; i++)
+        bool hinted = false;
+        for (int i = 0; i < 2 && !hinted; i++)
         {
-            for (int j = 0; j < 8 && !flag; j++)
+            for (int j = 0; j < 8 && !hinted; j++)
             {
-                for (int k = 0; k < mWords.Count && !flag; k++)
+                for (int k = 0; k < mWords.Count && !hinted; k++)
                 {
-                    int index2 = (k + index) % mWords.Count;
-                    WordItem wordItem = mWords[index2];
+                    int wordIndex = (k + index) % mWords.Count;
+                    WordItem wordItem = mWords[wordIndex];
                     if (wordItem.mSelected) continue;
                     if (i == 0 && wordItem.mWord == mSpecialWord ||
                         i == 1 && wordItem.mWord != mSpecialWord) continue;
@@ -594,7 +594,7 @@ public class CrosswordPanel : MonoBehaviour
                     lastHintPos += " " + tRow + " " + tCol;
                     gd.SetString("last_level_hint_position", lastHintPos);
 
-                    flag = true;
+                    hinted = true;
                 }
             }
         }
@@ -647,19 +647,19 @@ public class CrosswordPanel : MonoBehaviour
         JSONNode json = JSON.Parse(jsonString);
         string bin = (string)json["map"];
         string[] map = bin.Split(WORD_SPLITOR);
-        int mRows = map.Length;
-        if (mRows <= 0) return ret;
-        int mCols = map[0].Length;
+        int rows = map.Length;
+        if (rows <= 0) return ret;
+        int cols = map[0].Length;
 
-        for (int i = 0; i < mRows; i++)
+        for (int i = 0; i < rows; i++)
         {
-            for (int j = 0; j < mCols; j++)
+            for (int j = 0; j < cols; j++)
             {
                 char ch = map[i][j];
                 if (ch != SPACE)
                 {
-                    string word = FindWord(map, mRows, mCols, i, j, 0);
-                    string word2 = FindWord(map, mRows, mCols, i, j, 3);
+                    string word = FindWord(map, rows, cols, i, j, 0);
+                    string word2 = FindWord(map, rows, cols, i, j, 3);
                     if (word.Length > 1)
                         ret.Add(word);
                     if (word2.Length > 1)

@@ -49,8 +49,8 @@ public class HomeMain : LayerMain {
 		}
 		case "daily_challenge_":
 		{
-			int NextLevel = LevelManager.sLevelFinished;
-			if(NextLevel >= KeyDef.GD_DAILY_CHALLENGE_MIN_LEVEL)
+			int levelFinished = LevelManager.sLevelFinished;
+			if(levelFinished >= KeyDef.GD_DAILY_CHALLENGE_MIN_LEVEL)
 			{
 				PushLayer("DailyChallenge");
 				AppUtils.Upload101("word_daily_enter", string.Empty, string.Empty, 1, true);

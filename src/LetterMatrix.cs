@@ -483,8 +483,8 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
             }
             if (lastTouchLetter != touchLetter && touchLetter.state != MatrixLetterState.Normal) {
                 if (size > 1) {
-                    MatrixLetter st2 = mTouchingLetters[size - 2];
-                    if (st2 == touchLetter) {
+                    MatrixLetter previousLetter = mTouchingLetters[size - 2];
+                    if (previousLetter == touchLetter) {
                         mTouchingLetters.RemoveAt(size - 1);
                         newWord = newWord.Substring(0, size - 1);
                         lastTouchLetter.state = MatrixLetterState.Normal;

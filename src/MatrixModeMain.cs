@@ -955,8 +955,8 @@ public class MatrixModeMain : LayerMain {
 
 		GameData gameData = GameData.GetInstance();
 
-		bool AwingChestShown = gameData.GetBool("matrix_level_awing_chest_shown_" + dayHash, false);//关卡是否弹出过宝箱
-		if(!AwingChestShown && gameObject.activeInHierarchy){
+		bool awingChestShown = gameData.GetBool("matrix_level_awing_chest_shown_" + dayHash, false);//关卡是否弹出过宝箱
+		if(!awingChestShown && gameObject.activeInHierarchy){
 			StartCoroutine(WaitAndShowAwingChest(AWING_CHEST_WAIT_TIME));//抵达距传入的秒数后计时器开始响应
 
 		}

@@ -220,11 +220,11 @@ public class PromotionalGift : MonoBehaviour {
     /// <param name="prefab">入口</param>
 	private void refreshEntranceTimeLeft(GameObject prefab)
     {
-        TimeSpan now = m_EndTime - DateTime.Now;
+        TimeSpan timeLeft = m_EndTime - DateTime.Now;
         string timeInfo = string.Empty;
-        if (now >= TimeSpan.Zero)
+        if (timeLeft >= TimeSpan.Zero)
         {
-            timeInfo = timeInfo + now.Days + "D " + now.Hours + "H";
+            timeInfo = timeInfo + timeLeft.Days + "D " + timeLeft.Hours + "H";
         }
         SceneUtil.SetText(SceneUtil.FindChild(prefab, "time_text"), timeInfo);
     }
@@ -239,12 +239,12 @@ public class PromotionalGift : MonoBehaviour {
         {
             return;
         }
-        TimeSpan now = m_EndTime - DateTime.Now;
+        TimeSpan timeLeft = m_EndTime - DateTime.Now;
         string timeInfo = "OFFER ENDS IN: ";
-        if (now.Days > 0) {
-			timeInfo = timeInfo + now.Days + "D, " + now.Hours + "H";
+        if (timeLeft.Days > 0) {
+			timeInfo = timeInfo + timeLeft.Days + "D, " + timeLeft.Hours + "H";
 		} else {
-			timeInfo = timeInfo + now.Hours + "H, " + now.Minutes + "M";
+			timeInfo = timeInfo + timeLeft.Hours + "H, " + timeLeft.Minutes + "M";
 			SceneUtil.SetColor (SceneUtil.FindChild (prefab, "timer"), Color.white);
 		}
         SceneUtil.SetText(SceneUtil.FindChild(prefab, "timer"), timeInfo);
@@ -256,12 +256,12 @@ public class PromotionalGift : MonoBehaviour {
     /// <param name="prefab">入口</param>
     private void refreshShopItemTimeLeft(GameObject prefab)
     {
-        TimeSpan now = m_EndTime - DateTime.Now;
+        TimeSpan timeLeft = m_EndTime - DateTime.Now;
         string timeInfo = "OFFER ENDS IN: ";
-        if (now.Days > 0) {
-			timeInfo = timeInfo + now.Days + "D, " + now.Hours + "H";
+        if (timeLeft.Days > 0) {
+			timeInfo = timeInfo + timeLeft.Days + "D, " + timeLeft.Hours + "H";
 		} else {
-			timeInfo = timeInfo + now.Hours + "H, " + now.Minutes + "M";
+			timeInfo = timeInfo + timeLeft.Hours + "H, " + timeLeft.Minutes + "M";
 			SceneUtil.SetColor (SceneUtil.FindChild (prefab, "time_text"), Color.white);
 		}
         SceneUtil.SetText(SceneUtil.FindChild(prefab, "time_text"), timeInfo);

@@ -88,12 +88,12 @@ public class RewardBean
 
 	public static RewardBean Create(string name, int kind, int percent, int coinCount, int discount)
 	{
-		RewardBean daznBean = new RewardBean();
-		daznBean.mName = name;
-		daznBean.mKind = kind;
-		daznBean.mPercent = percent;
-		daznBean.mCoinCount = coinCount;
-		daznBean.mDiscount = discount;
-		return daznBean;
+		RewardBean bean = new RewardBean();
+		bean.mName = name;
+		bean.mKind = kind;
+		bean.mPercent = percent;
+		bean.mCoinCount = coinCount;
+		bean.mDiscount = discount;
+		return bean;
 	}
 }

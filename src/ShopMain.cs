@@ -68,9 +68,9 @@ public class ShopMain : Dialog
 				if (promotionalGiftPrefab != null)
 				{
 					mPromotionalGiftItem = Instantiate(promotionalGiftPrefab, m_GiftContent.transform);
-					var mObject = SceneUtil.FindChild(mPromotionalGiftItem, "button_promotional_gift");
-					SceneUtil.AttachNguiButton(mObject, OnClick);
-                    Invoke("test", 0.5f);
+					var button = SceneUtil.FindChild(mPromotionalGiftItem, "button_promotional_gift");
+					SceneUtil.AttachNguiButton(button, OnClick);
+                    Invoke("UpdateGiftScroll", 0.5f);
                     giftShouldShow = true;
 				}
             }
@@ -115,8 +115,8 @@ public class ShopMain : Dialog
 				SceneUtil.SetText(SceneUtil.FindChild(mGrowthGiftLv3, "lv1_time_text"), timeTextLv1);
 				LayoutRebuilder.ForceRebuildLayoutImmediate(SceneUtil.FindChild(mGrowthGiftLv3, "timer").GetComponent<RectTransform>());
 
-				var mObject = SceneUtil.FindChild(mGrowthGiftLv3, "button_growth_lv1");
-				SceneUtil.AttachNguiButton(mObject, OnClick);
+				var button = SceneUtil.FindChild(mGrowthGiftLv3, "button_growth_lv1");
+				SceneUtil.AttachNguiButton(button, OnClick);
 			}
 			shouldShow = true;
 		}
@@ -129,8 +129,8 @@ public class ShopMain : Dialog
 				SceneUtil.SetText(SceneUtil.FindChild(mGrowthGiftLv2, "lv1_time_text"), timeTextLv2);
 				LayoutRebuilder.ForceRebuildLayoutImmediate(SceneUtil.FindChild(mGrowthGiftLv2, "timer").GetComponent<RectTransform>());
 
-				var mObject = SceneUtil.FindChild(mGrowthGiftLv2, "button_growth_lv1");
-				SceneUtil.AttachNguiButton(mObject, OnClick);
+				var button = SceneUtil.FindChild(mGrowthGiftLv2, "button_growth_lv1");
+				SceneUtil.AttachNguiButton(button, OnClick);
 			}
 			shouldShow = true;
 		}
@@ -145,8 +145,8 @@ public class ShopMain : Dialog
 				SceneUtil.SetText(SceneUtil.FindChild(mGrowthGiftLv1, "lv1_time_text"), timeTextLv3);
 				LayoutRebuilder.ForceRebuildLayoutImmediate(SceneUtil.FindChild(mGrowthGiftLv1, "timer").GetComponent<RectTransform>());
 
-				var mObject = SceneUtil.FindChild(mGrowthGiftLv1, "button_growth_lv1");
-				SceneUtil.AttachNguiButton(mObject, OnClick);
+				var button = SceneUtil.FindChild(mGrowthGiftLv1, "button_growth_lv1");
+				SceneUtil.AttachNguiButton(button, OnClick);
 			}
 			shouldShow = true;
 		}
@@ -173,7 +173,7 @@ public class ShopMain : Dialog
 			mGrowthGiftLv1.transform.SetSiblingIndex(++siblingIndex);
 		}
 
-        Invoke("test", 0.5f);
+        Invoke("UpdateGiftScroll", 0.5f);
 		return shouldShow;
 	}
 
@@ -208,7 +208,7 @@ public class ShopMain : Dialog
         }
     }
 
-    void test()
+    void UpdateGiftScroll()
     {
         m_GiftScrollRect.OnContentChange();
     }

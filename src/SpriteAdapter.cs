@@ -29,12 +29,12 @@ public class SpriteAdapter : MonoBehaviour
 		Rect rect = sprite.rect;
 		if (rect.xMin != 0) return sprite;
 		
-		int pixles = 1;
-		rect.Set(rect.x + pixles, rect.y + pixles, rect.width - pixles * 2, rect.height - pixles * 2);
+		int pixels = 1;
+		rect.Set(rect.x + pixels, rect.y + pixels, rect.width - pixels * 2, rect.height - pixels * 2);
 		
 		string newName = sprite.name + "_extruded";
 		Vector4 border = sprite.border;
-		border.Set(border.x - pixles, border.y - pixles, border.z - pixles, border.w - pixles);
+		border.Set(border.x - pixels, border.y - pixels, border.z - pixels, border.w - pixels);
 		
 		sprite = Sprite.Create(sprite.texture, rect, sprite.pivot, sprite.pixelsPerUnit, 0, SpriteMeshType.Tight, border);
 		
