@@ -57,7 +57,7 @@ public class LetterCell : MonoBehaviour {
 			mLetterState = value;
 			switch (value)
 			{
-				case LetterState.Invisible:
+				case LetterState.Hidden:
 					m_LetterWrapper.SetActive(false);
 				break;
 				case LetterState.Hint:
@@ -109,7 +109,7 @@ public class LetterCell : MonoBehaviour {
     public int col { get; set; }
 	
 	void Awake() {
-		letterState = LetterState.Invisible; 
+		letterState = LetterState.Hidden; 
 	}
 
     public void SetPositionAndSize(float x, float y, float width, float height)

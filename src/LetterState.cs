@@ -1,8 +1,7 @@
-// Hidden, Hint and Visible index CrosswordPanel's letter counts; Invisible is the name LetterCell gives the hidden state.
+// Hidden, Hint and Visible index CrosswordPanel's letter counts.
 public enum LetterState
 {
     Hidden = 0,
-    Invisible = Hidden,
     Hint = 1,
     Visible = 2,
 }
