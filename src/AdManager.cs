@@ -89,11 +89,11 @@ public class AdManager : MonoBehaviour
             switch (go.name)
             {
                 case "btn_positive":
-                    dialog.Dissmiss();
+                    dialog.Dismiss();
                     WatchVideo(entrance, levelId, null);
                     break;
                 case "btn_close":
-                    dialog.Dissmiss();
+                    dialog.Dismiss();
                     break;
             }
         });

@@ -80,11 +80,11 @@ public class CompleteMain : LayerMain
             {
                 case "btn_positive":
                     Invoke("JumpToHome", 0.5f);
-                    dialog2.Dissmiss();
+                    dialog2.Dismiss();
                 break;
                 case "btn_close":
                     Invoke("JumpToHome", 0.5f);
-                    dialog2.Dissmiss();
+                    dialog2.Dismiss();
                 break;
             }
         };
@@ -295,7 +295,7 @@ public class CompleteMain : LayerMain
         switch (go.name)
         {
             case "btn_positive":
-                dialog.Dissmiss();
+                dialog.Dismiss();
                 dialog = PlayerGuide.ShowGuideDialog("GuideRateUs", dialog.m_GameMain);
                 if (dialog != null)
                 {
@@ -304,10 +304,10 @@ public class CompleteMain : LayerMain
                 AppUtils.Upload101WithTab("word_star_show", string.Empty, 0);
                 break;
             case "btn_negative":
-                dialog.Dissmiss();
+                dialog.Dismiss();
                 break;
             case "btn_close":
-                dialog.Dissmiss();
+                dialog.Dismiss();
                 break;
         }
     }
@@ -317,7 +317,7 @@ public class CompleteMain : LayerMain
         switch (go.name)
         {
             case "btn_positive":
-                dialog.Dissmiss();
+                dialog.Dismiss();
 
                 GameData gameData = GameData.GetInstance();
                 gameData.SetBool("guide_rate_finished", true);
@@ -325,7 +325,7 @@ public class CompleteMain : LayerMain
                 AppUtils.Upload101WithTab("word_star_gp", string.Empty, 0);
                 break;
             case "btn_negative":
-                dialog.Dissmiss();
+                dialog.Dismiss();
                 dialog = PlayerGuide.ShowGuideDialog("GuideFeedback", dialog.m_GameMain);
                 if (dialog != null)
                 {
@@ -334,7 +334,7 @@ public class CompleteMain : LayerMain
                 AppUtils.Upload101WithTab("word_feedback_show", string.Empty, 0);
                 break;
             case "btn_close":
-                dialog.Dissmiss();
+                dialog.Dismiss();
                 break;
         }
     }
@@ -344,10 +344,10 @@ public class CompleteMain : LayerMain
         switch (go.name)
         {
             case "btn_negative":
-                dialog.Dissmiss();
+                dialog.Dismiss();
                 break;
             case "btn_positive":
-                dialog.Dissmiss();
+                dialog.Dismiss();
 
                 InputField inputField = SceneUtil.FindChild(dialog.gameObject, "feedback_text").GetComponent<InputField>();
                 
@@ -359,7 +359,7 @@ public class CompleteMain : LayerMain
                 AppUtils.Upload101WithTab("word_feedback_send", string.Empty, 0);
                 break;
             case "btn_close":
-                dialog.Dissmiss();
+                dialog.Dismiss();
                 break;
         }
     }

@@ -450,7 +450,7 @@ public class CrosswordMain : LayerMain {
                     this.m_MenuRedDot.SetActive(false);
                     Message msg = null;
                     if (GuideDailyChallenge1 != null) {
-                        GuideDailyChallenge1.Dissmiss();
+                        GuideDailyChallenge1.Dismiss();
                         GuideDailyChallenge1 = null;
                         msg = Message.Obtain(20009, 0, 0 , null);
                     }
@@ -630,7 +630,7 @@ public class CrosswordMain : LayerMain {
                             case "btn_positive": {
                                     GameData gameData = GameData.GetInstance();
                                     gameData.SetBool("guide_props", true);
-                                    dialog2.Dissmiss();
+                                    dialog2.Dismiss();
                                 }
                                 break;
                         }
@@ -658,7 +658,7 @@ public class CrosswordMain : LayerMain {
                             case "btn_positive": {
                                     GameData gameData = GameData.GetInstance();
                                     gameData.SetBool("guide_special_word", true);
-                                    dialog2.Dissmiss();
+                                    dialog2.Dismiss();
                                 }
                                 break;
                         }
@@ -684,7 +684,7 @@ public class CrosswordMain : LayerMain {
                             gameData.SetBool("guide_extra_words", true);
 
                             this.mExtraWordGuideShown = true;
-                            dialog.Dissmiss();
+                            dialog.Dismiss();
                         }
                         break;
                     }
@@ -717,7 +717,7 @@ public class CrosswordMain : LayerMain {
     private void OnGuideDailyChallenge(Dialog dialog, GameObject go) {
         switch (go.name) {
             case "btn_positive": {
-                dialog.Dissmiss();
+                dialog.Dismiss();
                 GuideDailyChallenge1 = GeneralDialog.ShowGeneralDialog("GuideDailyChallenge1", m_GameMain);
             }
             break;
@@ -755,7 +755,7 @@ public class CrosswordMain : LayerMain {
         switch (go.name) {
             case "btn_positive":
                 {
-                    dialog.Dissmiss();
+                    dialog.Dismiss();
                     GameData gameData = GameData.GetInstance();
                     for(int i = 0; i < ThemeManager.mAllThemeItems.Count; i++) {
                         if(gameData.GetInt("gd_theme_state_" + i) == ThemeItem.STATE_SELECTED) {
@@ -877,14 +877,14 @@ public class CrosswordMain : LayerMain {
             switch (go.name) {
                 case "btn_positive": {
                         AppUtils.Upload101("word_hintbox_watch", string.Empty, "1", currentLevelId, true);
-                        dialog.Dissmiss();
+                        dialog.Dismiss();
                         if (m_GameMain.m_AdManager.WatchVideo(entrance, currentLevelId, controler)) {
                             controler.OnAnimFinish();
                         }
                     }
                     break;
                 case "btn_close": {
-                        dialog.Dissmiss();
+                        dialog.Dismiss();
                         controler.playAnim();
                     }
                     break;

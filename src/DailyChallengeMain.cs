@@ -34,7 +34,7 @@ public class DailyChallengeMain : LayerMain
             case "start":
                 if (GuideDailyChallenge3 != null)
                 {
-                    GuideDailyChallenge3.Dissmiss();
+                    GuideDailyChallenge3.Dismiss();
                     GuideDailyChallenge3 = null;
                 }
                 Message msg = Message.Obtain(20008, m_ChallengeCalendar.GetCurrentChooseDayHash(), 0, null);
@@ -204,10 +204,10 @@ public class DailyChallengeMain : LayerMain
                     switch (go.name)
                     {
                         case "btn_close":
-                            dialog.Dissmiss();
+                            dialog.Dismiss();
                             break;
                         case "btn_positive":
-                            dialog2.Dissmiss();
+                            dialog2.Dismiss();
                             int targetLevelId = LevelManager.sLevelFinished + 1;
                             m_GameMain.PlayLevel(targetLevelId, false, 4);
                             break;
@@ -222,7 +222,7 @@ public class DailyChallengeMain : LayerMain
         switch (go.name)
         {
             case "btn_positive":
-                dialog.Dissmiss();
+                dialog.Dismiss();
                 dialog = PlayerGuide.ShowGuideDialog("GuideRateUs", dialog.m_GameMain);
                 if (dialog != null)
                 {
@@ -231,11 +231,11 @@ public class DailyChallengeMain : LayerMain
                 AppUtils.Upload101WithTab("word_star_show", "", 0);
                 break;
             case "btn_negative":
-                dialog.Dissmiss();
+                dialog.Dismiss();
                 OnShowBackCrossWordDialog();
                 break;
             case "btn_close":
-                dialog.Dissmiss();
+                dialog.Dismiss();
                 OnShowBackCrossWordDialog();
                 break;
         }
@@ -246,7 +246,7 @@ public class DailyChallengeMain : LayerMain
         switch (go.name)
         {
             case "btn_positive":
-                dialog.Dissmiss();
+                dialog.Dismiss();
                 GameData gd = GameData.GetInstance();
                 gd.SetBool(KeyDef.GD_GUIDE_RATE_FINISHED, true);
                 AppUtils.SendHostMessage(4110, 0, 0);
@@ -254,7 +254,7 @@ public class DailyChallengeMain : LayerMain
                 OnShowBackCrossWordDialog();
                 break;
             case "btn_negative":
-                dialog.Dissmiss();
+                dialog.Dismiss();
                 dialog = PlayerGuide.ShowGuideDialog("GuideFeedback", dialog.m_GameMain);
                 if (dialog != null)
                 {
@@ -263,7 +263,7 @@ public class DailyChallengeMain : LayerMain
                 AppUtils.Upload101WithTab("word_feedback_show", "", 0);
                 break;
             case "btn_close":
-                dialog.Dissmiss();
+                dialog.Dismiss();
                 OnShowBackCrossWordDialog();
                 break;
         }
@@ -274,11 +274,11 @@ public class DailyChallengeMain : LayerMain
         switch (go.name)
         {
             case "btn_negative":
-                dialog.Dissmiss();
+                dialog.Dismiss();
                 OnShowBackCrossWordDialog();
                 break;
             case "btn_positive":
-                dialog.Dissmiss();
+                dialog.Dismiss();
                 InputField inputField = SceneUtil.FindChild(dialog.gameObject, "feedback_text").GetComponent<InputField>();
                 GameData gd = GameData.GetInstance();
                 gd.SetString(KeyDef.GD_GUIDE_FEEDBACK_TEXT, inputField.text);
@@ -287,7 +287,7 @@ public class DailyChallengeMain : LayerMain
                 AppUtils.Upload101WithTab("word_feedback_send", "", 0);
                 break;
             case "btn_close":
-                dialog.Dissmiss();
+                dialog.Dismiss();
                 OnShowBackCrossWordDialog();
                 break;
         }

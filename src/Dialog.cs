@@ -28,7 +28,7 @@ public class Dialog : LayerMain
         }
     }
 
-    public void Dissmiss()
+    public void Dismiss()
     {
         if (m_GameMain != null && m_GameMain.GetCurrentLayer() == this)
         {

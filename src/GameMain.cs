@@ -87,7 +87,7 @@ public class GameMain : LayerManager
         {
             GeneralDialog.ShowGeneralDialog("ComingSoonDialog", this, delegate (Dialog dialog, GameObject go)
             {
-                dialog.Dissmiss();
+                dialog.Dismiss();
             });
             return;
         }

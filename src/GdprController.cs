@@ -31,11 +31,11 @@ public class GdprController
                     GameData.GetInstance().SetBool(KeyDef.GD_PERMISSION_CLOSE, true);
                     SettingsMain.closePermission = true;
                     AppUtils.SendHostMessage(MSG_GDPR_AUTHORIZE, 0, 0);
-                    dialog.Dissmiss();
+                    dialog.Dismiss();
                     break;
                 case "btn_negative":
                 case "btn_close":
-                    dialog.Dissmiss();
+                    dialog.Dismiss();
                     break;
             }
         });

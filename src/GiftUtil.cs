@@ -57,7 +57,7 @@ public class GiftUtil
                     BillingManager.StartPurchasePromotionalGiftSku();
                     break;
                 case "btn_close":
-                    dialog2.Dissmiss();
+                    dialog2.Dismiss();
                     if (onPromotionalGiftDialogClose != null)
                     {
                         onPromotionalGiftDialogClose();

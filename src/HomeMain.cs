@@ -86,7 +86,7 @@ public class HomeMain : LayerMain {
 			}
 			case "btn_positive":
 			{
-				dialog2.Dissmiss();
+				dialog2.Dismiss();
 				break;
 			}
 			}
@@ -102,7 +102,7 @@ public class HomeMain : LayerMain {
 				if ((++mExitDialogContentClickCount) == 3)
 				{
 					Debug.Log("mExitDialogContentClickCount = " + mExitDialogContentClickCount);
-					GameObject.Find("/Canvas/Layers/QuitGameDialog").GetComponent<GeneralDialog>().Dissmiss();
+					GameObject.Find("/Canvas/Layers/QuitGameDialog").GetComponent<GeneralDialog>().Dismiss();
 					AppUtils.SendHostMessage(4102, 0, 0);
 				}
 			});

@@ -459,7 +459,7 @@ public class LayerManager : MonoBehaviour
 		return layerMain;
 	}
 
-	public void DissmissDialogs()
+	public void DismissDialogs()
 	{
 		bool change = false;
 		for (int i = mLayerStack.Count - 1; i >= 0; i--)

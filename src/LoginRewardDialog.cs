@@ -68,12 +68,12 @@ public class LoginRewardDialog : Dialog
                 break;
             case "collect_coin":
                 ClickCollectCoin(go);
-                Dissmiss();
+                Dismiss();
                 break;
             case "collect_discount":
                 ClickCollectDiscount();
                 AppUtils.Upload101("word_login_award", string.Empty,string.Empty ,5);
-                Dissmiss();
+                Dismiss();
                 break;
             default:
                 break;

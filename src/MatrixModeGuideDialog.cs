@@ -116,7 +116,7 @@ public class MatrixModeGuideDialog : GeneralDialog
 
     public override void OnBackPressed()
     {
-        Dissmiss();
+        Dismiss();
         if (mMatrixModeMain != null)
         {
             mMatrixModeMain.OnGuideDialogBackPressed();

@@ -313,7 +313,7 @@ public class MatrixModeMain : LayerMain {
         SceneUtil.SetText(SceneUtil.FindChild(dialog.gameObject, "target_score"), "" + mTargetScore);
 		dialog.listener = (Dialog dialog2, GameObject go) => {
 			mTargetDialogShown = true;
-		    dialog.Dissmiss();
+		    dialog.Dismiss();
 			// targetSore 对话框消失后 再显示
 			if (mShowGuideProps) {
 				mCanUseTimeProp = false;
@@ -427,7 +427,7 @@ public class MatrixModeMain : LayerMain {
 			if (isGuidePropsShowing && SceneUtil.FindChild(m_PropTime, "free_text").activeSelf) {
                 if (GuideProps3 != null)
                 {
-                    GuideProps3.Dissmiss();
+                    GuideProps3.Dismiss();
                     GuideProps3 = null;
                 }
                 isGuidePropsShowing = false;
@@ -461,7 +461,7 @@ public class MatrixModeMain : LayerMain {
             if (isGuidePropsShowing && SceneUtil.FindChild(m_PropShuffle, "free_text").activeSelf) {
                 if (GuideProps2 != null)
                 {
-                    GuideProps2.Dissmiss();
+                    GuideProps2.Dismiss();
                     GuideProps2 = null;
                 }
                 isGuidePropsShowing = false;
@@ -485,7 +485,7 @@ public class MatrixModeMain : LayerMain {
             if (isGuidePropsShowing && SceneUtil.FindChild(m_PropHint, "free_text").activeSelf) {
                 if (GuideProps1 != null)
                 {
-                    GuideProps1.Dissmiss();
+                    GuideProps1.Dismiss();
                     GuideProps1 = null;
                 }
                 isGuidePropsShowing = false;
@@ -583,7 +583,7 @@ public class MatrixModeMain : LayerMain {
 
 
         if (mGuideDialog != null) {
-            mGuideDialog.Dissmiss();
+            mGuideDialog.Dismiss();
             mGuideDialog = null;
         }
 
@@ -630,7 +630,7 @@ public class MatrixModeMain : LayerMain {
 
     private void FinishGuide() {
         if (mGuideDialog != null) {
-            mGuideDialog.Dissmiss();
+            mGuideDialog.Dismiss();
             mGuideDialog = null;
         }
         mGuideOn = false;
@@ -927,12 +927,12 @@ public class MatrixModeMain : LayerMain {
 		dialog.listener = (Dialog dialog2, GameObject go) => {
 			switch(go.name) {
 			case "btn_close":
-				dialog.Dissmiss();
+				dialog.Dismiss();
 				controler.playAnim ();
 				break;
 			case "btn_positive":
 				AppUtils.Upload101 ("word_hintbox_watch", "", "2");
-				dialog.Dissmiss();
+				dialog.Dismiss();
 				if(m_GameMain.m_AdManager.WatchVideo(entrance, 0, controler)){
 					controler.OnAnimFinish ();
 				}

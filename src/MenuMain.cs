@@ -59,7 +59,7 @@ public class MenuMain : Dialog
                 Message msg = null;
                 if (GuideDailyChallenge2 != null)
                 {
-                    GuideDailyChallenge2.Dissmiss();
+                    GuideDailyChallenge2.Dismiss();
                     GuideDailyChallenge2 = null;
                     msg = Message.Obtain(20009, 0, 0, null);
                 }
@@ -79,10 +79,10 @@ public class MenuMain : Dialog
                     switch (gameObject.name)
                     {
                         case "btn_positive":
-                            dialog.Dissmiss();
+                            dialog.Dismiss();
                             break;
                         case "btn_close":
-                            dialog.Dissmiss();
+                            dialog.Dismiss();
                             break;
                         default:
                             break;

@@ -20,12 +20,12 @@ public class GuideNewPlayer : Dialog
         switch (go.name)
         {
             case "btn_close":
-                Dissmiss();
+                Dismiss();
                 break;
             case "btn_gotit":
                 GameData gameData = GameData.GetInstance();
                 gameData.SetBool("guide_new_player", true);
-                Dissmiss();
+                Dismiss();
                 break;
             case "next_page_1":
             case "btn_next_1":

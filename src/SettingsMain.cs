@@ -144,7 +144,7 @@ public class SettingsMain : Dialog
             switch (go.name)
             {
                 case "btn_close":
-                    dialog2.Dissmiss();
+                    dialog2.Dismiss();
                     break;
                 case "rate":
                     AppUtils.SendHostMessage(4110, 0, 0);
@@ -167,11 +167,11 @@ public class SettingsMain : Dialog
             switch (go.name)
             {
                 case "btn_positive":
-                    dialog2.Dissmiss();
+                    dialog2.Dismiss();
                     break;
                 case "btn_negative":
                     Invoke("JumpToDailyChallenge", .5f);
-                    dialog2.Dissmiss();
+                    dialog2.Dismiss();
                     break;
                 default:
                     break;

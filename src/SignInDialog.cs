@@ -112,7 +112,7 @@ public class SignInDialog : Dialog
             OnDialogClose();
             OnDialogClose = null;
         }
-        Dissmiss();
+        Dismiss();
     }
 
     public static Dialog ShowLoginRewardDialog(GameMain gameMain, Action onDialogClose)

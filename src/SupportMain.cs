@@ -39,7 +39,7 @@ public class SupportMain : Dialog
                 Support();
                 break;
             case "close":
-                Dissmiss();
+                Dismiss();
                 break;
         }
     }
@@ -87,8 +87,8 @@ public class SupportMain : Dialog
             m_MsgText.text = GetErrorMessage(msgResult.extra);
             if (mRequestDialog != null)
             {
-                Debug.Log("mRequestDialog.Dissmiss();");
-                mRequestDialog.Dissmiss();
+                Debug.Log("mRequestDialog.Dismiss();");
+                mRequestDialog.Dismiss();
                 mRequestDialog = null;
             }
         }
@@ -120,7 +120,7 @@ public class SupportMain : Dialog
                 break;
         }
         AppUtils.Upload101("word_compensation", "", "", mCode, true);
-        m_GameMain.DissmissDialogs();
+        m_GameMain.DismissDialogs();
     }
 
     public static void CheckRedeem(GameMain gameMain, OnRedeem onRedeem)
@@ -131,7 +131,7 @@ public class SupportMain : Dialog
             GeneralDialog.ShowGeneralDialog("RedeemCoinDialog", gameMain, delegate (Dialog dialog2, GameObject go)
             {
                 sAddCoin = 0;
-                dialog2.Dissmiss();
+                dialog2.Dismiss();
                 onRedeem(REDEEM_TYPE_COIN, coin);
             });
         }
