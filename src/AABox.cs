@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class AABox : MonoBehaviour
 {
-    public const float STOP_EPSLON = 0.01f;
+    public const float STOP_EPSILON = 0.01f;
 
     public int m_Width;
 
@@ -16,7 +16,7 @@ public class AABox : MonoBehaviour
 
     private Vector2 mOldPosition;
 
-    public Vector2 accerlation { get; set; }
+    public Vector2 acceleration { get; set; }
 
     public Vector2 position
     {
@@ -52,7 +52,7 @@ public class AABox : MonoBehaviour
 	public void UpdatePosition (float dt)
     {
         Vector2 tmp = mPosition;
-        mPosition += (mPosition - mOldPosition) * m_Damping + accerlation * dt * dt;
+        mPosition += (mPosition - mOldPosition) * m_Damping + acceleration * dt * dt;
         mOldPosition = tmp;
 	}
 
@@ -109,7 +109,7 @@ public class AABox : MonoBehaviour
 
     public bool IsStopped()
     {
-        return (mPosition - mOldPosition).magnitude < STOP_EPSLON;
+        return (mPosition - mOldPosition).magnitude < STOP_EPSILON;
     }
 
     private static float IntervalDistance(float minA, float maxA, float minB, float maxB)

@@ -61,7 +61,7 @@ public class AppUtils
     /// <summary>
     /// The level-skipping cheat is there in test builds: version code 0 or odd.
     /// </summary>
-    public static bool IsGoldernFingerEnabled()
+    public static bool IsGoldenFingerEnabled()
     {
         int versionCode = GetVersionCode();
         return versionCode == 0 || versionCode % 2 != 0;

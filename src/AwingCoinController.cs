@@ -18,7 +18,7 @@ public class AwingCoinController : MonoBehaviour
     private bool mLastAwingCoin;
     private OnAwingCoinReach mReachListener;
 
-    public void setoOrigin(Transform origin)
+    public void setOrigin(Transform origin)
     {
         mOrigin = origin.position;
     }

@@ -153,7 +153,7 @@ public class ChallengeCalendar : MonoBehaviour {
 
 			}
 			if (dayValid) {
-			    totalScore += DailyScoreUtil.GetDailyHightestScore(hash);
+			    totalScore += DailyScoreUtil.GetDailyHighestScore(hash);
 			}
 			if(currentChooseDayHash == hash && dayValid)
 			{

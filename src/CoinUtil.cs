@@ -56,7 +56,7 @@ public class CoinUtil
         {
             GameObject coin = Object.Instantiate(awingCoinPrefab, from.transform.position, Quaternion.identity);
             AwingCoinController controller = coin.GetComponent<AwingCoinController>();
-            controller.setoOrigin(coin.transform);
+            controller.setOrigin(coin.transform);
             controller.setTerminus(coinIcon.transform);
             controller.initBezier(20 + (i + 1) * 5);
             controller.setCurrentLayer(entrance);

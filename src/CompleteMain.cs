@@ -174,7 +174,7 @@ public class CompleteMain : LayerMain
 
     IEnumerator PlayProgressBar(int fromProgress, int toProgress)
     {
-        bool enterAnimFnished = false;
+        bool enterAnimFinished = false;
 
         while(true)
         {
@@ -196,9 +196,9 @@ public class CompleteMain : LayerMain
 
             fromProgress++;
 
-            if (!enterAnimFnished)
+            if (!enterAnimFinished)
             {
-                enterAnimFnished = true;
+                enterAnimFinished = true;
                 yield return new WaitForSeconds(1.5f);
             }
             else
@@ -219,7 +219,7 @@ public class CompleteMain : LayerMain
         m_ChestAnimator.SetTrigger("ChestShow");
         gameObject.GetComponent<Animator>().SetTrigger("Complete");
         Invoke("CoinShowUp", 2f);
-        Invoke("ShowRwardCoinAnim", 2f);
+        Invoke("ShowRewardCoinAnim", 2f);
     }
 
     void CoinShowUp()
@@ -227,7 +227,7 @@ public class CompleteMain : LayerMain
         m_CoinAnimator.SetTrigger("Complete");
     }
 
-    void ShowRwardCoinAnim()
+    void ShowRewardCoinAnim()
     {
         m_Coin.SetActive(true);
         SceneUtil.SetText(SceneUtil.FindChild(m_Coin, "coin_text2"), "+" + curCoin);
@@ -382,7 +382,7 @@ public class CompleteMain : LayerMain
 
     void OnDestroy () {
         AdManager.RemoveADUpdateListener(OnADUpdate);
-        ThemeManager.RemveThemeChangeListeners(OnThemeChanged);
+        ThemeManager.RemoveThemeChangeListeners(OnThemeChanged);
     }
 
     private void OnThemeChanged(int themeId)

@@ -222,7 +222,7 @@ public class CrosswordMain : LayerMain {
         GameObject awingCoinIns = GameObject.Instantiate(m_AwingCoin, origin, m_AwingCoin.transform.rotation);
 
         AwingCoinController awingCoinController = awingCoinIns.GetComponent<AwingCoinController>();
-        awingCoinController.setoOrigin(awingCoinIns.transform);
+        awingCoinController.setOrigin(awingCoinIns.transform);
         awingCoinController.setTerminus(m_CoinIcon.transform);
         awingCoinController.initBezier(40);
         awingCoinController.setCurrentLayer(0);
@@ -254,7 +254,7 @@ public class CrosswordMain : LayerMain {
             GameObject awingCoinIns = GameObject.Instantiate(m_AwingCoin, origin, m_AwingCoin.transform.rotation);
 
             AwingCoinController awingCoinController = awingCoinIns.GetComponent<AwingCoinController>();
-            awingCoinController.setoOrigin(awingCoinIns.transform);
+            awingCoinController.setOrigin(awingCoinIns.transform);
             awingCoinController.setTerminus(m_CoinIcon.transform);
             awingCoinController.initBezier(20 + (r + 1) * 10);
             awingCoinController.setCurrentLayer(0);
@@ -572,7 +572,7 @@ public class CrosswordMain : LayerMain {
         if(skuIndex <= 10 && skuIndex >= 8) {
             GiftEntranceController giftEntrance = m_GiftEntrance.GetComponent<GiftEntranceController>();
             if(giftEntrance != null) {
-                giftEntrance.HideGroewthGiftDialog();
+                giftEntrance.HideGrowthGiftDialog();
             }
         }
     }
@@ -602,7 +602,7 @@ public class CrosswordMain : LayerMain {
     void OnDestroy () {
         BillingManager.RemovePurchaseUpdateListener(OnPurchaseUpdate);
         AdManager.RemoveADUpdateListener(OnADUpdate);
-        ThemeManager.RemveThemeChangeListeners(OnThemeChanged);
+        ThemeManager.RemoveThemeChangeListeners(OnThemeChanged);
     }
 
     private void ShowGuideNewPlayer() {
@@ -869,8 +869,8 @@ public class CrosswordMain : LayerMain {
         AppUtils.Upload101("word_hintbox_show", string.Empty, "1", mCurrentLevelId, true);
     }
 
-    private void ShowAwingChestDialog(int entrance, AwingChestController controler, int currentLevelId) {
-        controler.stopAnim();
+    private void ShowAwingChestDialog(int entrance, AwingChestController controller, int currentLevelId) {
+        controller.stopAnim();
         GeneralDialog dialog = GeneralDialog.ShowGeneralDialog("AwingChestDialog", m_GameMain);
         dialog.listener = (Dialog dialog2, GameObject go) => {
 
@@ -878,14 +878,14 @@ public class CrosswordMain : LayerMain {
                 case "btn_positive": {
                         AppUtils.Upload101("word_hintbox_watch", string.Empty, "1", currentLevelId, true);
                         dialog.Dismiss();
-                        if (m_GameMain.m_AdManager.WatchVideo(entrance, currentLevelId, controler)) {
-                            controler.OnAnimFinish();
+                        if (m_GameMain.m_AdManager.WatchVideo(entrance, currentLevelId, controller)) {
+                            controller.OnAnimFinish();
                         }
                     }
                     break;
                 case "btn_close": {
                         dialog.Dismiss();
-                        controler.playAnim();
+                        controller.playAnim();
                     }
                     break;
             }

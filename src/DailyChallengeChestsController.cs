@@ -147,7 +147,7 @@ public class DailyChallengeChestsController : MonoBehaviour {
 			{
 				m_Blast.SetActive(true);
 			}
-			ChechChests(fromProgress, m_MaskProgressBar.m_Progress);
+			CheckChests(fromProgress, m_MaskProgressBar.m_Progress);
 			yield return new WaitForSeconds(0.01f);
 		}
 		yield return new WaitForSeconds(0.5F);
@@ -175,7 +175,7 @@ public class DailyChallengeChestsController : MonoBehaviour {
 		return 0;
 	}
 	
-	private void ChechChests(int fromProgress, int progress)
+	private void CheckChests(int fromProgress, int progress)
 	{
 		if (ReachChestsProgress(fromProgress, progress, CHESTS_OPEN_PROGRESS_FIRST))
 		{

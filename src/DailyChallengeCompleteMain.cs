@@ -155,9 +155,9 @@ public class DailyChallengeCompleteMain : LayerMain
 						int d = ChallengeCalendar.GetDayFromHash(mDayHash);
                         SceneUtil.SetText(m_TodayText.gameObject, DateTime.Now.ToString("MMMM", new System.Globalization.CultureInfo("en-us")).Substring(0, 3).ToUpper() + " " + d);
                     }
-					int dailyHightScore = DailyScoreUtil.GetDailyHightestScore (mDayHash);
-					if (mScore < dailyHightScore){ //需要保存之前最高分
-						m_TodayBestScore.text = dailyHightScore.ToString ();
+					int dailyHighestScore = DailyScoreUtil.GetDailyHighestScore (mDayHash);
+					if (mScore < dailyHighestScore){ //需要保存之前最高分
+						m_TodayBestScore.text = dailyHighestScore.ToString ();
 					}else{
 						m_TodayBestScore.text = mScore.ToString ();
 					}
@@ -190,7 +190,7 @@ public class DailyChallengeCompleteMain : LayerMain
     void OnDestroy()
     {
         BillingManager.RemovePurchaseUpdateListener(OnPurchaseUpdate);
-        ThemeManager.RemveThemeChangeListeners(OnThemeChanged);
+        ThemeManager.RemoveThemeChangeListeners(OnThemeChanged);
         AdManager.RemoveADUpdateListener(OnADUpdate);
     }
 

@@ -10,7 +10,7 @@ public class DailyChallengeMain : LayerMain
     public GameObject m_StartButton;
     public GameObject m_Complete;
 
-    private bool isFromGudie = false;
+    private bool isFromGuide = false;
     private GeneralDialog GuideDailyChallenge3 = null;
     public override void Awake()
     {
@@ -115,7 +115,7 @@ public class DailyChallengeMain : LayerMain
                 OnDailyLevelSuccess(dayHash);
                 break;
             case 20009:
-                isFromGudie = true;
+                isFromGuide = true;
                 GuideDailyChallenge3 = GeneralDialog.ShowGeneralDialog("GuideDailyChallenge3", m_GameMain);
                 RectTransform rectTransform3 = m_StartButton.GetComponent<RectTransform>();
                 GuideDailyChallenge3.AddMaskAround(rectTransform3, Vector2.zero, null);

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class DailyScoreUtil
 {
-    public const string PREFIX_KEY_DAILY_HAIGHTEST_SCORE = "daily_hightest_score_hash";
+    public const string PREFIX_KEY_DAILY_HIGHEST_SCORE = "daily_hightest_score_hash";
     public const string PREFIX_KEY_DAILY_CHALLENGE_SUCCESS = "daily_challenge_success_hash";
 
     public static void SaveScore(int dayHash, int score)
@@ -20,11 +20,11 @@ public class DailyScoreUtil
             MonthChange(DailyScoreUtil.GetMonthDayHash(dayHash));
         }
         int monthlyScore = gd.GetInt(KeyDef.GD_DAILY_CHALLENGE_CURRENT_MONTHLY_SCORE, 0);
-        if (IsDailyHightestScore(dayHash, score))
+        if (IsDailyHighestScore(dayHash, score))
         {
-            monthlyScore -= GetDailyHightestScore(dayHash);
+            monthlyScore -= GetDailyHighestScore(dayHash);
             monthlyScore += score;
-            SaveDailyHightestScore(dayHash, score);
+            SaveDailyHighestScore(dayHash, score);
             gd.SetInt(KeyDef.GD_DAILY_CHALLENGE_CURRENT_MONTHLY_SCORE,monthlyScore);
         }
 
@@ -32,10 +32,10 @@ public class DailyScoreUtil
 
     
 
-    public static void SaveDailyHightestScore(int dayHash, int score)
+    public static void SaveDailyHighestScore(int dayHash, int score)
     {
         GameData gd = GameData.GetInstance();
-        string jsonString = gd.GetString(KeyDef.GD_DAILY_CHALLENGE_HIGHTEST_SCORE_JSONARRAY, "");
+        string jsonString = gd.GetString(KeyDef.GD_DAILY_CHALLENGE_HIGHEST_SCORE_JSONARRAY, "");
         JSONNode jsonNode;
         if (jsonString == "")
         {
@@ -45,32 +45,32 @@ public class DailyScoreUtil
         {
             jsonNode = JSONNode.Parse(jsonString);
         }
-        jsonNode.Add(DailyScoreUtil.PREFIX_KEY_DAILY_HAIGHTEST_SCORE + dayHash, "" + score);
-        gd.SetString(KeyDef.GD_DAILY_CHALLENGE_HIGHTEST_SCORE_JSONARRAY, jsonNode.ToString());
+        jsonNode.Add(DailyScoreUtil.PREFIX_KEY_DAILY_HIGHEST_SCORE + dayHash, "" + score);
+        gd.SetString(KeyDef.GD_DAILY_CHALLENGE_HIGHEST_SCORE_JSONARRAY, jsonNode.ToString());
     }
 
-    public static bool IsDailyHightestScore(int dayHash, int score)
+    public static bool IsDailyHighestScore(int dayHash, int score)
     {
         GameData gd = GameData.GetInstance();
-        string jsonString = gd.GetString(KeyDef.GD_DAILY_CHALLENGE_HIGHTEST_SCORE_JSONARRAY, "");
+        string jsonString = gd.GetString(KeyDef.GD_DAILY_CHALLENGE_HIGHEST_SCORE_JSONARRAY, "");
         if (jsonString == "")
         {
             return true;
         }
         JSONNode jsonNode = JSONNode.Parse(jsonString);
-        return (int)jsonNode[DailyScoreUtil.PREFIX_KEY_DAILY_HAIGHTEST_SCORE + dayHash] <= score;
+        return (int)jsonNode[DailyScoreUtil.PREFIX_KEY_DAILY_HIGHEST_SCORE + dayHash] <= score;
     }
 
-    public static int GetDailyHightestScore(int dayHash)
+    public static int GetDailyHighestScore(int dayHash)
     {
         GameData gd = GameData.GetInstance();
-        string jsonString = gd.GetString(KeyDef.GD_DAILY_CHALLENGE_HIGHTEST_SCORE_JSONARRAY, "");
+        string jsonString = gd.GetString(KeyDef.GD_DAILY_CHALLENGE_HIGHEST_SCORE_JSONARRAY, "");
         if (jsonString == "")
         {
             return 0;
         }
         JSONNode jsonNode = JSONNode.Parse(jsonString);
-        return (int)jsonNode[DailyScoreUtil.PREFIX_KEY_DAILY_HAIGHTEST_SCORE + dayHash];
+        return (int)jsonNode[DailyScoreUtil.PREFIX_KEY_DAILY_HIGHEST_SCORE + dayHash];
     }
 
     public static bool IsCurrentMonth(int dayHash)

@@ -128,7 +128,7 @@ public class GiftEntranceController : MonoBehaviour
     /// <summary>
     /// A growth gift was bought: its dialog, if open, goes.
     /// </summary>
-    public void HideGroewthGiftDialog()
+    public void HideGrowthGiftDialog()
     {
         GameMain gameMain = GameObject.Find("/Canvas").GetComponent<GameMain>();
         if (gameMain.IsCurrentLayer("GrowthGiftDialog"))

@@ -93,7 +93,7 @@ public class HomeMain : LayerMain {
 		};
 
 
-		if (AppUtils.IsGoldernFingerEnabled())
+		if (AppUtils.IsGoldenFingerEnabled())
 		{
 			GameObject golden_finger_click_rect = SceneUtil.FindChild(dialog.gameObject, "golden_finger_click_rect");
 
@@ -170,7 +170,7 @@ public class HomeMain : LayerMain {
 		if (shopIndex <= 10 && shopIndex >= 8) {
 			GiftEntranceController giftEntranceController = m_GiftEntrance.GetComponent<GiftEntranceController>();
 			if (giftEntranceController != null) {
-				giftEntranceController.HideGroewthGiftDialog();
+				giftEntranceController.HideGrowthGiftDialog();
 			}
 		}
 		

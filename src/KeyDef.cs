@@ -42,8 +42,8 @@ public class KeyDef
 
     public const string GD_REMOVE_ADS = "remove_ads";
     public const string GD_LEVEL_EXTRA_WORDS = "level_extra_words";
-    public const string GD_LEVEL_NEW_EXTAR_WORD_COUNT = "level_extra_word_count";
-    public const string GD_LEVEL_NEW_EXTAR_WORD_SCORE = "level_extra_word_score";
+    public const string GD_LEVEL_NEW_EXTRA_WORD_COUNT = "level_extra_word_count";
+    public const string GD_LEVEL_NEW_EXTRA_WORD_SCORE = "level_extra_word_score";
     public const string GD_LEVEL_SPECIAL_WORD_COIN_COLLECTED = "level_special_word_coin_collected";
     public const string GD_LEVEL_VERSION_CODE = "level_version_code";
     public const string GD_LEVEL_AWING_CHEST_SHOWN = "level_awing_chest_shown";
@@ -96,7 +96,7 @@ public class KeyDef
     public const string GD_GROWTH_GIFT_LV3_DIALOG_SHOWN = "growth_gift_lv3_dialog_shown";
 
     //DailyChallenge
-    public const string GD_FIRST_CALLENGE_MONTH_HASH = "first_chllenge_month_hash";
+    public const string GD_FIRST_CHALLENGE_MONTH_HASH = "first_chllenge_month_hash";
     public const string GD_DAILY_CHALLENGE_GUIDE_FINISH = "daily_challenge_guide_finish";
     public const string GD_DAILY_CHALLENGE_DAY_HASHES = "daily_challenge_day_hashes";
     public const string GD_DAILY_CHALLENGE_COMPLETE_COUNT = "daily_challenge_complete_count";
@@ -105,9 +105,9 @@ public class KeyDef
 
     public const string GD_DAILY_CHALLENGE_CURRENT_MONTH = "daily_challenge_current_month";
     public const string GD_DAILY_CHALLENGE_CURRENT_MONTHLY_SCORE = "daily_challenge_current_monthly_score";
-    public const string GD_DAILY_CHALLENGE_CURRENT_DAILY_HIGHTEST_SCORE = "daily_challenge_current_daily_hightest_score";
+    public const string GD_DAILY_CHALLENGE_CURRENT_DAILY_HIGHEST_SCORE = "daily_challenge_current_daily_hightest_score";
     public const string GD_DAILY_CHALLENGE_SUCCESS_JSONARRAY = "daily_challenge_success_jsonarray";
-    public const string GD_DAILY_CHALLENGE_HIGHTEST_SCORE_JSONARRAY = "daily_challenge_hightest_score_jsonarray";
+    public const string GD_DAILY_CHALLENGE_HIGHEST_SCORE_JSONARRAY = "daily_challenge_hightest_score_jsonarray";
     public const string GD_DAILY_CHALLENGE_STARS_NUM = "daily_challenge_stars_num";
     public const string GD_DAILY_CHALLENGE_PROP_GUIDE = "daily_challenge_prop_guide";
 

@@ -188,7 +188,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
     public GameObject m_BlastPrefab;
     private int mBlastNum = 0;
     private List<GameObject> mBlastPool = new List<GameObject>();
-    private int BalstMaxNum = 10;
+    private int BlastMaxNum = 10;
     private Canvas mCanvas;
 
     private Vector2 mTouchPos = new Vector2();
@@ -256,7 +256,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
         mTrieTree = LoadTrieTree(m_DictionaryText);
 
         // init ballstPool
-        for (var i = 0; i < BalstMaxNum; i++)
+        for (var i = 0; i < BlastMaxNum; i++)
         {
             GameObject blast = GameObject.Instantiate(m_BlastPrefab, m_LetterContainer);
             mBlastPool.Add(blast);
@@ -405,11 +405,11 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
         }
         guideShowing = false;
         mGameState = GameState.Normal;
-        Invoke("ShowGuideOrTaget", 0.5f);
+        Invoke("ShowGuideOrTarget", 0.5f);
     }
 
-    private void ShowGuideOrTaget() {
-        m_MatrixModeMain.ShowGuideOrTaget();
+    private void ShowGuideOrTarget() {
+        m_MatrixModeMain.ShowGuideOrTarget();
     }
 
     private void ResetLetter(MatrixLetter letter, int i, int j) {
@@ -419,7 +419,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
         float y = (i + 0.5f) * m_LetterHeight;
         letter.position = new Vector2(x, y);
         // reset physical parameters
-        letter.accerlation = Vector2.zero;
+        letter.acceleration = Vector2.zero;
         letter.m_InvMass = 0f;
         letter.touchableInGuide = false;
         SceneUtil.SetLayerInViewTree(
@@ -529,7 +529,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
                     letter.state = MatrixLetterState.Fading;
                 }
 
-                if (mBlastNum < BalstMaxNum)
+                if (mBlastNum < BlastMaxNum)
                 {
                     mBlastPool[mBlastNum].transform.localPosition = letter.position;
                 }
@@ -687,7 +687,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
                 bool falling = i > 0 && (mMap[i - 1, j] == null || mMap[i - 1, j].state == MatrixLetterState.Falling);
                 if (falling) {
                     letter.state = MatrixLetterState.Falling;
-                    letter.accerlation = mGravity;
+                    letter.acceleration = mGravity;
                     letter.m_InvMass = m_LetterInvMass;
                 }
             }
@@ -761,7 +761,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
                 // 距离正确坐标小于 2 时为终止
                 if ((letter.position - standardPos).magnitude < 2f) {
                     letter.state = MatrixLetterState.Landed;
-                    letter.accerlation = Vector2.zero;
+                    letter.acceleration = Vector2.zero;
                     letter.m_InvMass = 0f;
                     letter.position = standardPos;
                     SceneUtil.SetLayerInViewTree(letter.transform, 0 <= letter.row && letter.row < m_Rows ? UI_LAYER : SCISSOR_LAYER);
@@ -816,7 +816,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
                 ResetLetter(letter, m_Rows, j);
                 letter.velocity = prepareVelocity;
                 letter.state = MatrixLetterState.Falling;
-                letter.accerlation = mGravity;
+                letter.acceleration = mGravity;
                 letter.m_InvMass = m_LetterInvMass;
             }
         }

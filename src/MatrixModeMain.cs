@@ -278,7 +278,7 @@ public class MatrixModeMain : LayerMain {
         mHasPlayTargetMusic = false;
 	}
 
-	public void ShowGuideOrTaget(){
+	public void ShowGuideOrTarget(){
 		isTargetShowed = false;
 		if (mGuideOn) {
 			mGuideState = 0;
@@ -532,9 +532,9 @@ public class MatrixModeMain : LayerMain {
 			}
 			break;
 		case "AwingChest(Clone)":
-			 AwingChestController controler = mAwingChest.GetComponent<AwingChestController> ();
+			 AwingChestController controller = mAwingChest.GetComponent<AwingChestController> ();
 			 AppUtils.Upload101 ("word_hintbox_click", "", "2");
-			ShowAwingChestDialog(4,controler);
+			ShowAwingChestDialog(4,controller);
 			break;
         }
 	}
@@ -742,7 +742,7 @@ public class MatrixModeMain : LayerMain {
 	private void OnDestroy() {
 		BillingManager.RemovePurchaseUpdateListener(OnPurchaseUpdate);
     AdManager.RemoveADUpdateListener(OnADUpdate);
-    ThemeManager.RemveThemeChangeListeners(OnThemeChanged);
+    ThemeManager.RemoveThemeChangeListeners(OnThemeChanged);
 	}
 
     /// <summary>
@@ -915,26 +915,26 @@ public class MatrixModeMain : LayerMain {
         }
 
         AppUtils.Upload101 ("word_hintbox_show", "", "2");
-		AwingChestController controler = mAwingChest.GetComponent<AwingChestController> ();
-		controler.m_GameMain = m_GameMain;
+		AwingChestController controller = mAwingChest.GetComponent<AwingChestController> ();
+		controller.m_GameMain = m_GameMain;
 
     }
 
 
-	private void ShowAwingChestDialog(int entrance, AwingChestController controler){
-		controler.stopAnim ();
+	private void ShowAwingChestDialog(int entrance, AwingChestController controller){
+		controller.stopAnim ();
 		GeneralDialog dialog = GeneralDialog.ShowGeneralDialog("MatrixAwingChestDialog", m_GameMain);
 		dialog.listener = (Dialog dialog2, GameObject go) => {
 			switch(go.name) {
 			case "btn_close":
 				dialog.Dismiss();
-				controler.playAnim ();
+				controller.playAnim ();
 				break;
 			case "btn_positive":
 				AppUtils.Upload101 ("word_hintbox_watch", "", "2");
 				dialog.Dismiss();
-				if(m_GameMain.m_AdManager.WatchVideo(entrance, 0, controler)){
-					controler.OnAnimFinish ();
+				if(m_GameMain.m_AdManager.WatchVideo(entrance, 0, controller)){
+					controller.OnAnimFinish ();
 				}
 				break;
 			}
@@ -946,8 +946,8 @@ public class MatrixModeMain : LayerMain {
             return;
         }
 
-		AwingChestController controler = mAwingChest.GetComponent<AwingChestController> ();
-		controler.OnAnimFinish ();
+		AwingChestController controller = mAwingChest.GetComponent<AwingChestController> ();
+		controller.OnAnimFinish ();
         mAwingChest = null;
     }
 

@@ -28,7 +28,7 @@ public class PropUtil : MonoBehaviour
 
     public int m_HintCost;
 
-    public bool ChangeDiscounTimeTextRunning = false;
+    public bool ChangeDiscountTimeTextRunning = false;
     public bool CheckHintHalfPriceRunning = false;
     public string promotionalTimeInfo = "";
     public string discountTimeInfo = "";
@@ -71,7 +71,7 @@ public class PropUtil : MonoBehaviour
     {
         mHintTimerList.Add(hint);
 
-        if (ChangeDiscounTimeTextRunning)
+        if (ChangeDiscountTimeTextRunning)
         {
             SetHintTimerText(discountTimeInfo);
         }
@@ -217,10 +217,10 @@ public class PropUtil : MonoBehaviour
                 m_HintCost = DISCOUNT_HINT_COST;
                 mDiscountTime = DISCOUNT_TIME - discountTimeUsed;
                 mHasDiscount = true;
-                if (!ChangeDiscounTimeTextRunning)
+                if (!ChangeDiscountTimeTextRunning)
                 {
-                    ChangeDiscounTimeTextRunning = true;
-                    StartCoroutine(ChangeDiscounTimeText());
+                    ChangeDiscountTimeTextRunning = true;
+                    StartCoroutine(ChangeDiscountTimeText());
                 }
             }
         }
@@ -249,14 +249,14 @@ public class PropUtil : MonoBehaviour
 
     }
 
-    private IEnumerator ChangeDiscounTimeText()
+    private IEnumerator ChangeDiscountTimeText()
     {
         while (mDiscountTime >= 0)
         {
             if (CheckHintHalfPriceRunning)
             {
                 // the activity's price and timer take over; the discount's countdown starts again when it ends
-                ChangeDiscounTimeTextRunning = false;
+                ChangeDiscountTimeTextRunning = false;
                 yield break;
             }
             if (mDiscountTime == 0)
@@ -266,7 +266,7 @@ public class PropUtil : MonoBehaviour
                 m_HintCost = HINT_COST;
 
                 GameData.GetInstance().SetBool("has_discount", false);
-                ChangeDiscounTimeTextRunning = false;
+                ChangeDiscountTimeTextRunning = false;
                 yield break;
             }
 

@@ -7,8 +7,8 @@ public class RewardPropUtil : MonoBehaviour
     public static int PROP_REWARD_RATE_SHUFFLE = 20;
     public static int PROP_REWARD_RATE_HINT = 50;
     //围城通关，去时间道具抽奖概率
-    public static int PROP_WHITOUT_TIME_REWARD_RATE_SHUFFLE = 40;
-    public static int PROP_WHITOUT_TIME_REWARD_RATE_HINT = 60;
+    public static int PROP_WITHOUT_TIME_REWARD_RATE_SHUFFLE = 40;
+    public static int PROP_WITHOUT_TIME_REWARD_RATE_HINT = 60;
     public enum REWARD_PROP
     {
         PropTime = 0,
@@ -25,7 +25,7 @@ public class RewardPropUtil : MonoBehaviour
         }
         else
         {
-            return randomValue <= PROP_WHITOUT_TIME_REWARD_RATE_HINT ? REWARD_PROP.PropShuffle : REWARD_PROP.PropHint;
+            return randomValue <= PROP_WITHOUT_TIME_REWARD_RATE_HINT ? REWARD_PROP.PropShuffle : REWARD_PROP.PropHint;
         }
     }
 }

@@ -3,11 +3,11 @@ using UnityEngine.UI;
 
 public class SignInDayItem : MonoBehaviour
 {
-    public const int SIGN_IN_STATE_TOKEN = 0;
+    public const int SIGN_IN_STATE_TAKEN = 0;
 
     public const int SIGN_IN_STATE_TODAY = 1;
 
-    public const int SIGN_IN_STATE_UNTOKEN = 2;
+    public const int SIGN_IN_STATE_UNTAKEN = 2;
 
     public Image m_Bg;
 
@@ -31,7 +31,7 @@ public class SignInDayItem : MonoBehaviour
 
     public void SetDayItemState(int state)
     {
-        m_Complete.SetActive(state == SIGN_IN_STATE_TOKEN);
+        m_Complete.SetActive(state == SIGN_IN_STATE_TAKEN);
 
         ChangeBgSprite(state == SIGN_IN_STATE_TODAY);
     }

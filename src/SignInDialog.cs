@@ -17,7 +17,7 @@ public class SignInDialog : Dialog
 
     private int signInCount;
 
-    private bool isAwaingCoinAnimShowing;
+    private bool isAwingCoinAnimShowing;
 
     private bool isSignInFinish;
 
@@ -32,12 +32,12 @@ public class SignInDialog : Dialog
         signInCount = gameData.GetInt("sign_in_count");
         for(int i=0; i< signInCount; ++i)
         {
-            SetItemState(m_Days[i], SignInDayItem.SIGN_IN_STATE_TOKEN);
+            SetItemState(m_Days[i], SignInDayItem.SIGN_IN_STATE_TAKEN);
         }
 
         for(int i=signInCount+1; i<m_Days.Length; i++)
         {
-            SetItemState(m_Days[i], SignInDayItem.SIGN_IN_STATE_UNTOKEN);
+            SetItemState(m_Days[i], SignInDayItem.SIGN_IN_STATE_UNTAKEN);
         }
         SetItemState(m_Days[signInCount], SignInDayItem.SIGN_IN_STATE_TODAY);
 
@@ -59,14 +59,14 @@ public class SignInDialog : Dialog
         switch(go.name)
         {
             case "btn_ok":
-                if(!isSignInFinish && !isAwaingCoinAnimShowing)
+                if(!isSignInFinish && !isAwingCoinAnimShowing)
                 {
                     isSignInFinish = true;
-                    isAwaingCoinAnimShowing = true;
+                    isAwingCoinAnimShowing = true;
 
                     AppUtils.Upload101("word_login_award", string.Empty,string.Empty ,signInCount+1);
 
-                    SetItemState(m_Days[signInCount], SignInDayItem.SIGN_IN_STATE_TOKEN);
+                    SetItemState(m_Days[signInCount], SignInDayItem.SIGN_IN_STATE_TAKEN);
                     if (signInCount == 2 || signInCount == 6)
                     {
                         Close();
@@ -100,7 +100,7 @@ public class SignInDialog : Dialog
             CoinUtil.AddCoin(1, playSound, m_CoinText);
         if(lastCoin)
         {
-            isAwaingCoinAnimShowing = false;
+            isAwingCoinAnimShowing = false;
             Close();
         }
     }

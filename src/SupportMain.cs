@@ -19,7 +19,7 @@ public class SupportMain : Dialog
     private string mCode;
     public const string REDEEM_TYPE_COIN = "coin";
 
-    private static readonly char[] REDEEM_INFO_SEPERATOR = new char[] { '/' };
+    private static readonly char[] REDEEM_INFO_SEPARATOR = new char[] { '/' };
     public static int sAddCoin { get; set; }
 
     void Start()
@@ -70,7 +70,7 @@ public class SupportMain : Dialog
         bool success = msgResult.arg1 != 0;
         if (success)
         {
-            string[] info = msgResult.extra.Split(REDEEM_INFO_SEPERATOR, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] info = msgResult.extra.Split(REDEEM_INFO_SEPARATOR, System.StringSplitOptions.RemoveEmptyEntries);
             if (info.Length > 0)
             {
                 string type = info[0];

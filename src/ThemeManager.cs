@@ -33,7 +33,7 @@ public class ThemeManager : MonoBehaviour {
 		mThemeChangeListeners.Add (deleg);
 	}
 
-	public static void RemveThemeChangeListeners(OnThemeChange deleg) {
+	public static void RemoveThemeChangeListeners(OnThemeChange deleg) {
 		mThemeChangeListeners.Remove (deleg);
 	}
 

@@ -34,7 +34,7 @@ public class DailyScoreUtilTests : GameTest
         DailyScoreUtil.SaveScore(day2, 150);
         DailyScoreUtil.SaveScore(day1, 400);
 
-        Assert.Equal(400, DailyScoreUtil.GetDailyHightestScore(day1));
+        Assert.Equal(400, DailyScoreUtil.GetDailyHighestScore(day1));
         Assert.Equal(550, DailyScoreUtil.GetMonthlyScore(day2));
     }
 
@@ -92,7 +92,7 @@ public class AABoxTests : GameTest
     {
         AABox box = Box(0, 400, 160, 1f);
         AABox ground = Box(0, -80, 160, 0f);
-        box.accerlation = new Vector2(0, -100);
+        box.acceleration = new Vector2(0, -100);
 
         box.UpdatePosition(0.16f);
         float firstStep = 400 - box.position.y;
