@@ -574,10 +574,10 @@ public class PromotionalGift : MonoBehaviour {
                 yield break;
             }
             DateTime now = DateTime.Now;
-            TimeSpan currentTime = m_EndTime - now;
+            TimeSpan timeLeft = m_EndTime - now;
             foreach (OnPromotionalGiftUpdateMethod method in mPromotionalGiftUpdateListeners)
             {
-                method(currentTime <= TimeSpan.Zero ? TIME_UP : TIME_DOING);
+                method(timeLeft <= TimeSpan.Zero ? TIME_UP : TIME_DOING);
             }
 
             yield return new WaitForSeconds(60);

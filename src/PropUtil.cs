@@ -232,15 +232,15 @@ public class PropUtil : MonoBehaviour
         while (true)
         {
             DateTime now = DateTime.Now;
-            TimeSpan currentTime = mHintEndTime - now;
-            if (currentTime <= TimeSpan.Zero)
+            TimeSpan timeLeft = mHintEndTime - now;
+            if (timeLeft <= TimeSpan.Zero)
             {
                 OnRemoteHintFinish();
                 CheckHintHalfPriceRunning = false;
                 yield break;
             }
 
-            string timeInfo = currentTime.Days + "D " + currentTime.Hours + "H";
+            string timeInfo = timeLeft.Days + "D " + timeLeft.Hours + "H";
             promotionalTimeInfo = timeInfo;
             SetHintTimerText(timeInfo);
 

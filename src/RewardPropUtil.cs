@@ -15,11 +15,11 @@ public class RewardPropUtil : MonoBehaviour
         PropShuffle,
         PropHint
     }
-    public static REWARD_PROP GetRewardRandom(bool timeEnable)
+    public static REWARD_PROP GetRewardRandom(bool timeUsed)
     {
         int randomValue = UnityEngine.Random.Range(1, 100);
         UnityEngine.Debug.Log("抽奖randomValue = " + randomValue);
-        if (!timeEnable)
+        if (!timeUsed)
         {
             return randomValue <= PROP_REWARD_RATE_TIME ? REWARD_PROP.PropTime : (randomValue <= PROP_REWARD_RATE_HINT ? REWARD_PROP.PropShuffle : REWARD_PROP.PropHint);
         }
