@@ -50,7 +50,7 @@ public class ThemeManager : MonoBehaviour {
 			sprite = ResourceManager.LoadSprite ("UIRes/Theme/b" + themeId);
 		} else {
 
-			sprite = LoadGameObject (themeId);
+			sprite = LoadThemeSprite (themeId);
 
 		}
 		SceneUtil.SetImage (SceneUtil.FindChild (go, "theme_bg"), sprite);
@@ -63,13 +63,13 @@ public class ThemeManager : MonoBehaviour {
 			sprite = ResourceManager.LoadSprite ("UIRes/Theme/b" + themeId);
 		} else {
 
-			sprite = LoadGameObject (themeId);
+			sprite = LoadThemeSprite (themeId);
 
 		}
 		SceneUtil.FindChild (go, "theme_bg").GetComponent<SpriteRenderer> ().sprite = sprite;
 	}
 
-	public static Sprite LoadGameObject(int themeId) {
+	public static Sprite LoadThemeSprite(int themeId) {
 		AssetBundle bundle = AssetBundle.LoadFromFile(GetFilesPersistentPath(themeId));
 		Sprite sprite = bundle.LoadAsset<Sprite>("b" + themeId);
 		bundle.Unload (false);
