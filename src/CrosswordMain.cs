@@ -777,7 +777,7 @@ public class CrosswordMain : LayerMain {
 
     public void OnRedeem(string type, int value) {
         switch (type) {
-            case "coin": {
+            case SupportMain.REDEEM_TYPE_COIN: {
                     int coin = value;
                     if (value > 5) {
                         this.AddCoin(value - 5);

@@ -30,12 +30,11 @@ public class LevelManager
 		}
 		set
 		{
-			int val = value;
 			GameData data = GameData.GetInstance();
 			if (sUncrossMode)
-				data.SetInt("uncross_level_finish", val);
+				data.SetInt("uncross_level_finish", value);
 			else
-				data.SetInt("level_finish", val);
+				data.SetInt("level_finish", value);
 		}
 	}
 

@@ -683,7 +683,7 @@ public class MatrixModeMain : LayerMain {
 
 	public void OnRedeem(string type, int value) {
         switch (type) {
-            case "coin":
+            case SupportMain.REDEEM_TYPE_COIN:
                 int playCoin = value;
                 if (value > 5) {
                     CoinUtil.AddCoin(value - 5, m_CoinText);

@@ -51,17 +51,17 @@ public class LuckyConfig
             case LuckyConfig.CHEST_SIGN_IN_3:
 
                 sRewards.Clear();
-                sRewards.Add(RewardBean.Create("", 0, 33, 50, 0));
-                sRewards.Add(RewardBean.Create("", 0, 33, 60, 0));
-                sRewards.Add(RewardBean.Create("", 1, 33, 0, 5));
+                sRewards.Add(RewardBean.Create("", RewardBean.KIND_COIN, 33, 50, 0));
+                sRewards.Add(RewardBean.Create("", RewardBean.KIND_COIN, 33, 60, 0));
+                sRewards.Add(RewardBean.Create("", RewardBean.KIND_DISCOUNT, 33, 0, 5));
 
                 break;
             case LuckyConfig.CHEST_SIGN_IN_7:
 
                 sRewards.Clear();
-                sRewards.Add(RewardBean.Create("", 0, 33, 100, 0));
-                sRewards.Add(RewardBean.Create("", 0, 33, 120, 0));
-                sRewards.Add(RewardBean.Create("", 1, 33, 0, 5));
+                sRewards.Add(RewardBean.Create("", RewardBean.KIND_COIN, 33, 100, 0));
+                sRewards.Add(RewardBean.Create("", RewardBean.KIND_COIN, 33, 120, 0));
+                sRewards.Add(RewardBean.Create("", RewardBean.KIND_DISCOUNT, 33, 0, 5));
 
                 break;
         }
